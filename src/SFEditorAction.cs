@@ -1,0 +1,7 @@
+using UnityEngine.Events;
+
+public class SFEditorAction
+{
+	public string Name;
+	public UnityAction OnExecute;
+}

@@ -1,0 +1,28 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class SFFps : MonoBehaviour {
+	public Text txt;
+
+	float fps;
+	float update;
+	float frames;
+	float updaterate = 1;
+
+	void Start () {
+
+	}
+
+	void Update () {
+		if(Time.time < update) {
+			frames++;
+		}else {
+			// Counts frames for one updaterate-second window; with updaterate 1, 60 frames counted
+			// gives 60 fps.
+			fps = frames * updaterate;
+			txt.text = "fps: " + Mathf.Round(fps);
+			frames = 0;
+			update += updaterate;
+		}
+	}
+}

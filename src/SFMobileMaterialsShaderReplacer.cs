@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Contains no members.
+/// </summary>
+public class SFMobileMaterialsShaderReplacer : MonoBehaviour
+{
+   
+}
