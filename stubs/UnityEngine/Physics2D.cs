@@ -1,0 +1,185 @@
+// Stand-in for the Unity engine: 2D physics (bodies move by velocity; overlapping collider bounds give trigger and collision messages).
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+	public enum ForceMode2D { Force, Impulse }
+
+	public class PhysicsMaterial2D : Object
+	{
+		public float friction = 0.4f, bounciness;
+		public PhysicsMaterial2D() { }
+		public PhysicsMaterial2D(string name) { this.name = name; }
+	}
+
+	public class Rigidbody2D : Component
+	{
+		public Vector2 velocity, centerOfMass;
+		public float angularVelocity, mass = 1f, gravityScale = 1f;
+		public bool isKinematic, fixedAngle;
+		public Vector2 position { get { return transform.position; } set { transform.position = new Vector3(value.x, value.y, transform.position.z); } }
+		internal Vector2 _force;
+		// As in Unity, a force acts at the next physics step; an impulse at once.
+		public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force)
+		{
+			if (mode == ForceMode2D.Force) _force += force;
+			else velocity += force / mass;
+		}
+	}
+
+	public abstract class Collider2D : Behaviour
+	{
+		public bool isTrigger;
+		public PhysicsMaterial2D sharedMaterial;
+		public Vector2 offset;
+		public Rigidbody2D attachedRigidbody { get { return GetComponentInParent<Rigidbody2D>(); } }
+		// The collider's outline in its local space (before the offset).
+		internal abstract Vector2[] Outline();
+		public virtual Bounds bounds
+		{
+			get
+			{
+				Vector2[] pts = Outline();
+				Bounds b = new Bounds(transform.TransformPoint(pts.Length > 0 ? pts[0] + offset : offset), Vector3.zero);
+				foreach (Vector2 p in pts) b.Encapsulate(transform.TransformPoint(p + offset));
+				return b;
+			}
+		}
+		public virtual bool OverlapPoint(Vector2 point)
+		{
+			Vector2 p = (Vector2)transform.InverseTransformPoint(point) - offset;
+			Vector2[] v = Outline();
+			bool inside = false;
+			for (int i = 0, j = v.Length - 1; i < v.Length; j = i++)
+				if ((v[i].y > p.y) != (v[j].y > p.y) && p.x < (v[j].x - v[i].x) * (p.y - v[i].y) / (v[j].y - v[i].y) + v[i].x)
+					inside = !inside;
+			return inside;
+		}
+	}
+
+	public class BoxCollider2D : Collider2D
+	{
+		public Vector2 size = new Vector2(1f, 1f);
+		internal override Vector2[] Outline()
+		{
+			float x = size.x / 2, y = size.y / 2;
+			return new[] { new Vector2(-x, -y), new Vector2(x, -y), new Vector2(x, y), new Vector2(-x, y) };
+		}
+	}
+
+	public class CircleCollider2D : Collider2D
+	{
+		public float radius = 0.5f;
+		internal override Vector2[] Outline()
+		{
+			return Enumerable.Range(0, 16).Select(i => new Vector2(Mathf.Cos(i * Mathf.PI / 8), Mathf.Sin(i * Mathf.PI / 8)) * radius).ToArray();
+		}
+	}
+
+	public class PolygonCollider2D : Collider2D
+	{
+		public Vector2[] points = new Vector2[0];
+		public int pathCount { get { return 1; } }
+		public Vector2[] GetPath(int index) { return (Vector2[])points.Clone(); }
+		public void SetPath(int index, Vector2[] path) { points = (Vector2[])path.Clone(); }
+		internal override Vector2[] Outline() { return points; }
+	}
+
+	public class AreaEffector2D : Behaviour
+	{
+		public float forceMagnitude, forceAngle;
+	}
+
+	public struct ContactPoint2D
+	{
+		public Vector2 point, normal;
+		public Collider2D collider, otherCollider;
+	}
+
+	public class Collision2D
+	{
+		public Collider2D collider, otherCollider;
+		public Rigidbody2D rigidbody;
+		public ContactPoint2D[] contacts;
+		public Vector2 relativeVelocity;
+		public GameObject gameObject { get { return collider.gameObject; } }
+		public Transform transform { get { return collider.transform; } }
+	}
+
+	// One physics step: move the bodies, apply area effectors, send contact messages for overlapping bounds.
+	internal static class Physics2DHost
+	{
+		static HashSet<(Collider2D, Collider2D)> _pairs = new HashSet<(Collider2D, Collider2D)>();
+
+		internal static void Reset() { _pairs.Clear(); }
+
+		internal static void Step(float dt)
+		{
+			foreach (Rigidbody2D rb in Object.FindObjectsOfType<Rigidbody2D>().Where(r => !r.isKinematic))
+			{
+				rb.velocity += rb._force * (dt / rb.mass);
+				rb._force = Vector2.zero;
+				rb.transform.position += (Vector3)(rb.velocity * dt);
+				if (!rb.fixedAngle && rb.angularVelocity != 0)
+					rb.transform.rotation = Quaternion.Euler(0, 0, rb.angularVelocity * dt) * rb.transform.rotation;
+			}
+			Collider2D[] cols = Object.FindObjectsOfType<Collider2D>().Where(c => c.enabled).OrderBy(c => c._id).ToArray();
+			Bounds[] bs = cols.Select(c => c.bounds).ToArray();
+			Rigidbody2D[] rbs = cols.Select(c => c.attachedRigidbody).ToArray();
+			HashSet<(Collider2D, Collider2D)> now = new HashSet<(Collider2D, Collider2D)>();
+			for (int i = 0; i < cols.Length; i++)
+				for (int j = i + 1; j < cols.Length; j++)
+				{
+					if ((rbs[i] == null && rbs[j] == null) || rbs[i] == rbs[j]) continue;
+					Bounds a = bs[i], b = bs[j];
+					if (a.min.x < b.max.x && b.min.x < a.max.x && a.min.y < b.max.y && b.min.y < a.max.y)
+						now.Add((cols[i], cols[j]));
+				}
+			foreach ((Collider2D a, Collider2D b) in now) { Effect(a, b, dt); Effect(b, a, dt); }
+			foreach ((Collider2D a, Collider2D b) in now) Send(a, b, _pairs.Contains((a, b)) ? "Stay" : "Enter");
+			foreach ((Collider2D a, Collider2D b) in _pairs.Where(p => !now.Contains(p)))
+				if (a != null && b != null) Send(a, b, "Exit");
+			_pairs = now;
+		}
+
+		static void Effect(Collider2D area, Collider2D other, float dt)
+		{
+			AreaEffector2D e = area.GetComponent<AreaEffector2D>();
+			Rigidbody2D rb = other.attachedRigidbody;
+			if (e == null || !e.enabled || rb == null || rb.isKinematic) return;
+			Vector2 dir = Quaternion.Euler(0, 0, e.forceAngle + area.transform.eulerAngles.z) * Vector3.right;
+			rb.velocity += dir * (e.forceMagnitude / rb.mass * dt);
+		}
+
+		static void Send(Collider2D a, Collider2D b, string phase)
+		{
+			bool trigger = a.isTrigger || b.isTrigger;
+			Notify(a, trigger ? "OnTrigger" + phase + "2D" : "OnCollision" + phase + "2D", trigger ? b : Hit(a, b));
+			Notify(b, trigger ? "OnTrigger" + phase + "2D" : "OnCollision" + phase + "2D", trigger ? a : Hit(b, a));
+		}
+
+		static void Notify(Collider2D c, string message, object arg)
+		{
+			Messages.Send(c.gameObject, message, arg);
+			Rigidbody2D rb = c.attachedRigidbody;
+			if (rb != null && rb.gameObject != c.gameObject) Messages.Send(rb.gameObject, message, arg);
+		}
+
+		// The collision as `self` sees it: one contact in the middle of the overlap, normal pointing from the other towards self.
+		static Collision2D Hit(Collider2D self, Collider2D other)
+		{
+			Bounds s = self.bounds, o = other.bounds;
+			Vector3 min = Vector3.Max(s.min, o.min), max = Vector3.Min(s.max, o.max);
+			Vector2 d = s.center - o.center;
+			Vector2 normal = max.x - min.x < max.y - min.y ? new Vector2(d.x < 0 ? -1 : 1, 0) : new Vector2(0, d.y < 0 ? -1 : 1);
+			Rigidbody2D rs = self.attachedRigidbody, ro = other.attachedRigidbody;
+			return new Collision2D
+			{
+				collider = other, otherCollider = self, rigidbody = ro,
+				relativeVelocity = (ro == null ? Vector2.zero : ro.velocity) - (rs == null ? Vector2.zero : rs.velocity),
+				contacts = new[] { new ContactPoint2D { point = (min + max) / 2, normal = normal, collider = other, otherCollider = self } }
+			};
+		}
+	}
+}
