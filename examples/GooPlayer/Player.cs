@@ -1,0 +1,204 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace GooPlayer
+{
+	// Does the Unity player's part: scenes, the frame loop, and typed commands as input.
+	public class Player
+	{
+		const int FramesAfterCommand = 5;
+		bool _quit;
+		Vector2 _pointer;
+
+		public bool Ended { get { return _quit || EngineHost.QuitRequested; } }
+
+		public Player(string dataDir, string serverUrl = null)
+		{
+			EngineHost.Reset(dataDir);
+			SFCyvaFenServer.ServerUrl = serverUrl;
+			Scenes.RegisterAll();
+			EngineHost.LoadScene(0);
+			EngineHost.Step();
+		}
+
+		public void Execute(string line)
+		{
+			string[] w = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+			if (w.Length == 0)
+				return;
+			try
+			{
+				if (!Run(w, line))
+				{
+					Console.WriteLine("Unknown command: " + line);
+					return;
+				}
+			}
+			catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException)
+			{
+				Console.WriteLine("Bad arguments: " + line);
+				return;
+			}
+			if (!Ended)
+				Frames(FramesAfterCommand);
+		}
+
+		bool Run(string[] w, string line)
+		{
+			GameObject go;
+			switch (w[0].ToLowerInvariant())
+			{
+				case "click":
+					if ((go = Named(w[1])) != null) EventSystemHost.Click(go);
+					return true;
+				case "toggle":
+					Toggle toggle = With<Toggle>(w[1]);
+					if (toggle != null) toggle.isOn = w[2] == "on";
+					return true;
+				case "type":
+					string text = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries).ElementAtOrDefault(2) ?? "";
+					InputField field = With<InputField>(w[1]);
+					if (field != null)
+					{
+						field.text = text;
+						field.onEndEdit.Invoke(text);
+					}
+					return true;
+				case "key":
+					KeyCode key = Key(w[1]);
+					Input.HostSetKey(key, true);
+					EngineHost.Step();
+					Input.HostSetKey(key, false);
+					return true;
+				case "hold":
+					KeyCode held = Key(w[1]);
+					Input.HostSetKey(held, true);
+					EngineHost.Run(Number(w[2]));
+					Input.HostSetKey(held, false);
+					return true;
+				case "touch":
+					Press(new Vector2(Number(w[1]), Number(w[2])));
+					EventSystemHost.PointerDown(EventSystemHost.Raycast(_pointer), _pointer);
+					return true;
+				case "drag":
+					Vector2 from = new Vector2(Number(w[1]), Number(w[2])), to = new Vector2(Number(w[3]), Number(w[4]));
+					Press(from);
+					EventSystemHost.BeginDrag(EventSystemHost.Raycast(from), from);
+					for (int i = 1; i <= 10; i++)
+					{
+						EngineHost.Step();
+						Press(from + (to - from) * (i / 10f));
+						EventSystemHost.DragTo(_pointer);
+					}
+					EngineHost.Step();
+					Release();
+					EventSystemHost.EndDrag(to);
+					return true;
+				case "release":
+					Release();
+					EventSystemHost.PointerUp(EventSystemHost.Raycast(_pointer), _pointer);
+					return true;
+				case "wait":
+					EngineHost.Run(Number(w[1]));
+					return true;
+				case "send":
+					if ((go = Named(w[1])) != null) go.SendMessage(w[2], w.Length > 3 ? Argument(w[3]) : null);
+					return true;
+				case "screen":
+					Console.Write(Screen());
+					return true;
+				case "quit":
+					_quit = true;
+					return true;
+			}
+			return false;
+		}
+
+		// The loaded scene, then every active object that shows text or is a button, toggle, slider or filled image.
+		public string Screen()
+		{
+			StringBuilder sb = new StringBuilder("Scene: " + Application.loadedLevelName + "\n");
+			foreach (Transform root in UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null))
+				Describe(root, sb);
+			return sb.ToString();
+		}
+
+		static void Describe(Transform t, StringBuilder sb)
+		{
+			GameObject go = t.gameObject;
+			if (!go.activeInHierarchy)
+				return;
+			string parts = "";
+			Text text = go.GetComponent<Text>();
+			TextMesh mesh = go.GetComponent<TextMesh>();
+			Button button = go.GetComponent<Button>();
+			Toggle toggle = go.GetComponent<Toggle>();
+			Slider slider = go.GetComponent<Slider>();
+			Image image = go.GetComponent<Image>();
+			if (text != null && text.enabled) parts += " \"" + Flat(text.text) + "\"";
+			if (mesh != null) parts += " \"" + Flat(mesh.text) + "\"";
+			if (button != null && button.enabled) parts += button.IsInteractable() ? " [button]" : " [button, disabled]";
+			if (toggle != null && toggle.enabled) parts += toggle.isOn ? " [toggle on]" : " [toggle off]";
+			if (slider != null && slider.enabled) parts += " [slider " + slider.value.ToString("0.##", CultureInfo.InvariantCulture) + "]";
+			if (image != null && image.enabled && image.type == Image.Type.Filled)
+				parts += " [fill " + image.fillAmount.ToString("0.##", CultureInfo.InvariantCulture) + "]";
+			if (parts.Length > 0)
+				sb.Append("  ").Append(go.name).Append(parts).Append('\n');
+			foreach (Transform child in t)
+				Describe(child, sb);
+		}
+
+		static string Flat(string s) { return (s ?? "").Replace("\r", "").Replace("\n", " / "); }
+
+		static void Frames(int n)
+		{
+			for (int i = 0; i < n && !EngineHost.QuitRequested; i++)
+				EngineHost.Step();
+		}
+
+		void Press(Vector2 p)
+		{
+			_pointer = p;
+			Input.HostSetTouch(p, true);
+			Input.HostSetMouse(p, true);
+		}
+
+		void Release()
+		{
+			Input.HostSetTouch(_pointer, false);
+			Input.HostSetMouse(_pointer, false);
+		}
+
+		static GameObject Named(string name)
+		{
+			GameObject go = GameObject.Find(name);
+			if (go == null)
+				Console.WriteLine("No active object named " + name);
+			return go;
+		}
+
+		static T With<T>(string name) where T : Component
+		{
+			GameObject go = Named(name);
+			T c = go == null ? null : go.GetComponent<T>();
+			if (go != null && c == null)
+				Console.WriteLine(name + " has no " + typeof(T).Name);
+			return c;
+		}
+
+		static KeyCode Key(string name) { return (KeyCode)Enum.Parse(typeof(KeyCode), name, true); }
+		static float Number(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
+
+		static object Argument(string s)
+		{
+			if (int.TryParse(s, NumberStyles.Integer, CultureInfo.InvariantCulture, out int i)) return i;
+			if (float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out float f)) return f;
+			return s;
+		}
+	}
+}
