@@ -93,9 +93,12 @@ public class SFEditorLobby : MonoBehaviour
 	{
 		// Clears the selection first so the details panel never shows a level from the old list.
 		SetSelectedLevel(-1);
-		for (int i = 1; i < ScrollRect.content.childCount; i++)
+		// Detached first: a destroyed child stays in the hierarchy until the end of the frame.
+		for (int i = ScrollRect.content.childCount - 1; i > 0; i--)
 		{
-			Destroy(ScrollRect.content.GetChild(i).gameObject);
+			Transform child = ScrollRect.content.GetChild(i);
+			child.SetParent(null);
+			Destroy(child.gameObject);
 		}
 
 		// With an empty Levels the template stays hidden, which leaves the list visibly empty.
