@@ -1,6 +1,9 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -19,11 +22,33 @@ namespace GooPlayer
 
 		public Player(string dataDir, string serverUrl = null)
 		{
+			ResetScriptStatics();
 			EngineHost.Reset(dataDir);
 			SFCyvaFenServer.ServerUrl = serverUrl;
 			Scenes.RegisterAll();
 			EngineHost.LoadScene(0);
 			EngineHost.Step();
+		}
+
+		static Dictionary<FieldInfo, object> _firstStatics;
+
+		// A new player is a new run of the game: the scripts' static fields get back the values they
+		// started with, and collections that started empty are empty again.
+		static void ResetScriptStatics()
+		{
+			if (_firstStatics == null)
+				_firstStatics = typeof(SFGooGlobals).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
+					.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+					.Where(f => !f.IsLiteral).ToDictionary(f => f, f => f.GetValue(null));
+			foreach (KeyValuePair<FieldInfo, object> first in _firstStatics)
+			{
+				bool emptyCollection = first.Value is IEnumerable items && !(first.Value is string) && !(first.Value is Array)
+					&& !items.GetEnumerator().MoveNext();
+				if (!first.Key.IsInitOnly)
+					first.Key.SetValue(null, emptyCollection ? Activator.CreateInstance(first.Value.GetType()) : first.Value);
+				else if (emptyCollection)
+					first.Key.FieldType.GetMethod("Clear").Invoke(first.Key.GetValue(null), null);
+			}
 		}
 
 		public void Execute(string line)
