@@ -30,6 +30,9 @@ public class SFStartScreen : MonoBehaviour
 
 	void Start()
 	{
+		// The store is handed its assets once per game; until then it holds no goods.
+		if (Soomla.Store.SoomlaStore.Goods.Length == 0)
+			Soomla.Store.SoomlaStore.Initialize(new SFStoreAssets());
 		SFCyvaFenServer.GetInstance ().GameId = "YOUR_GAME_ID";
 		SFCyvaFenServer.GetInstance ().GameKey = "YOUR_GAME_KEY";
 		// Game id and key must be set before the registration request is sent.
@@ -70,6 +73,7 @@ public class SFStartScreen : MonoBehaviour
 			else
 				Destroy(GooLevelLoader);
 			Soomla.KeyValueStorage.SetValue("secondPlay", bool.TrueString);
+			SFGooGlobals.ActivateTutorial = true;
 			MapScreen.SetupSoomlaWorld();
 			Application.LoadLevel("intro");
 		}

@@ -43,8 +43,7 @@ public class SFTutorial : MonoBehaviour
 
 	bool IsShown()
 	{
-		// Always false, so Show never takes the early-return branch.
-		return false;
+		return PlayerPrefs.GetInt(gameObject.name, 0) == 1;
 	}
 
     public void Show()

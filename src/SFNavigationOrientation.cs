@@ -1,0 +1,8 @@
+/// <summary>
+/// Axis along which a navigation screen moves between its items.
+/// </summary>
+public enum SFNavigationOrientation
+{
+	Horizontal,
+	Vertical
+}
