@@ -1,0 +1,41 @@
+using UnityEngine;
+
+/// <summary>
+/// An orb of the level: the goo collects it once on contact, and it hides.
+/// </summary>
+public class SFCollectible : MonoBehaviour {
+
+	public Animator anim;
+
+	bool _collected = false;
+
+	void Awake()
+	{
+		SFGooGlobals.Collectibles.Add(this);
+	}
+
+	void OnDestroy()
+	{
+		SFGooGlobals.Collectibles.Remove(this);
+	}
+
+	void OnTriggerEnter2D(Collider2D coll)
+	{
+		if (_collected)
+		{
+			return;
+		}
+		SFGoo goo = coll.GetComponentInParent<SFGoo>();
+		if (goo == null || goo.IsDead())
+		{
+			return;
+		}
+		_collected = true;
+		goo.CollectibleCount++;
+		if (anim != null)
+		{
+			anim.SetTrigger("collect");
+		}
+		gameObject.SetActive(false);
+	}
+}
