@@ -56,8 +56,8 @@ namespace GooPlayer
 			}
 			map.LevelButtons[0].IsFirstLevel = true;
 			map.LevelButtons[1].HasSurvival = map.LevelButtons[1].HasTimeTrial = true;
-			map.LevelButtons[1].TimeTrialSecs = 90;
-			map.LevelButtons[3].IsBossLevel = true;
+			map.LevelButtons[1].TimeTrialSecs = 10;
+			map.LevelButtons[3].IsBossLevel = map.LevelButtons[3].HasSurvival = true;
 
 			map.Walker = Ui("MapWalker", map.ScrollRect.content, 0, 0, 60, 60).gameObject.AddComponent<SFSplineWalker>();
 			map.Walker.PathPoints = path;

@@ -24,6 +24,8 @@ namespace GooPlayer
 			start.OptionsButton.GetComponent<Button>().onClick.AddListener(start.OnOptionsMenuButtonClicked);
 			start.OptionsMenu = BuildOptionsMenu(canvas);
 			start.GooLevelLoader = BuildLevelLoader();
+			GameObject titleCamera = new GameObject("TitleCamera", typeof(Camera), typeof(SFTitleCamera));
+			titleCamera.transform.SetParent(start.transform, false);
 
 			SFMapScreen map = BuildMapScreen(canvas);
 			start.MapScreen = map;
