@@ -16,12 +16,6 @@ namespace Goo.Tests
 	{
 		readonly string _dir = Path.Combine(Path.GetTempPath(), "goo-core-" + Guid.NewGuid().ToString("N"));
 
-		public CoreTests()
-		{
-			SFGooGlobals.ShowMapScreen = false;
-			SFGooGlobals.LevelStartTime = 0;
-		}
-
 		public void Dispose() { try { Directory.Delete(_dir, true); } catch (IOException) { } }
 
 		static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }

@@ -16,7 +16,6 @@ namespace Goo.Tests
 
 		public void Dispose()
 		{
-			SFGooGlobals.GooEditor = false;
 			try { Directory.Delete(_dir, true); } catch (IOException) { }
 		}
 

@@ -9,21 +9,11 @@ using Xunit;
 
 namespace Goo.Tests
 {
-	// A fresh data folder; the game state that outlives a run of the player is reset.
+	// A fresh data folder for each test.
 	public abstract class GameTest : IDisposable
 	{
 		protected readonly string _dir = Path.Combine(Path.GetTempPath(), "goo-game-" + Guid.NewGuid().ToString("N"));
 		protected Player _p;
-
-		protected GameTest()
-		{
-			SFCheckPoint.ClearCheckPoints();
-			SFGooGlobals.DeathCount = 0;
-			SFGooGlobals.LevelIndex = 1;
-			SFGooGlobals.ShowMapScreen = SFGooGlobals.GooEditor = false;
-			SFGooGlobals.GooPlayMode = SFGooPlayMode.Normal;
-			SFHUD.CurrentMaxHealthSlots = SFHUD.InitialHealthSlots;
-		}
 
 		public void Dispose() { try { Directory.Delete(_dir, true); } catch (IOException) { } }
 

@@ -31,7 +31,6 @@ namespace Goo.Tests
 		public void Dispose()
 		{
 			_server.Stop();
-			SFGooGlobals.GooEditor = false;
 			try { Directory.Delete(_root, true); } catch (IOException) { }
 		}
 

@@ -17,10 +17,6 @@ namespace Goo.Tests
 
 		public void Dispose()
 		{
-			// The level choice goes back to the globals' first values for the tests that follow.
-			SFGooGlobals.GooPlayMode = SFGooPlayMode.Normal;
-			SFGooGlobals.LevelIndex = 1;
-			SFGooGlobals.CurrentLevelName = "Incubator";
 			try { Directory.Delete(_dir, true); } catch (IOException) { }
 		}
 
@@ -28,19 +24,12 @@ namespace Goo.Tests
 
 		internal static SFMapScreen Map() { return UnityEngine.Object.FindObjectOfType<SFMapScreen>(); }
 
-		// A new run of the game starts with the globals' first values.
-		internal static Player NewRun(string dir)
-		{
-			SFGooGlobals.ActivateTutorial = SFGooGlobals.ShowMapScreen = SFGooGlobals.LevelCompleted = SFGooGlobals.GooEditor = false;
-			return new Player(dir);
-		}
-
 		// Play on a new run (the map fades in for 3.5 s); a first play goes to the intro, so another run follows.
 		internal static Player OpenMap(string dir)
 		{
 			while (true)
 			{
-				Player p = NewRun(dir);
+				Player p = new Player(dir);
 				p.Execute("click PlayButton");
 				p.Execute("wait 4");
 				if (Application.loadedLevelName == "main")

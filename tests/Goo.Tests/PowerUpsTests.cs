@@ -1,8 +1,6 @@
 using System;
-using System.Collections;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using GooPlayer;
 using UnityEngine;
 using UnityEngine.UI;
@@ -99,9 +97,7 @@ namespace Goo.Tests
 		[Fact]
 		public void TutorialsShowOnceEachInOrderOnAFirstPlayAndNeverAfterTheLast()
 		{
-			// A new run of the game has none of the old run's tutorials (the engine's reset sends no OnDestroy).
-			((IList)typeof(SFTutorial).GetField("_tutorials", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
-			_p = MapTests.NewRun(_dir);
+			_p = new Player(_dir);
 			Run("click PlayButton", "wait 0.5");
 			SFGooGlobals.ShowMapScreen = true;
 			Application.LoadLevel("main");
