@@ -44,8 +44,6 @@ public class JSONObject
 
 	public void AddField(string name, string val) { Set(name, JsonValue.Create(val)); }
 	public void AddField(string name, int val) { Set(name, JsonValue.Create(val)); }
-	public void AddField(string name, bool val) { Set(name, JsonValue.Create(val)); }
-	public void AddField(string name, double val) { Set(name, JsonValue.Create(val)); }
 
 	/// <summary>The field's value, or null when there is no such field.</summary>
 	public JSONObject GetField(string name)

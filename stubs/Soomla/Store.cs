@@ -1,5 +1,5 @@
 // Small replacement of the Soomla SDK: the Store types SFStoreAssets names, and SoomlaStore.Initialize,
-// which keeps the currencies, goods and categories and refuses a category naming an unknown good.
+// which keeps the goods and refuses a category naming an unknown good.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -95,9 +95,7 @@ namespace Soomla.Store
 
 	public static class SoomlaStore
 	{
-		public static VirtualCurrency[] Currencies { get; private set; } = new VirtualCurrency[0];
 		public static VirtualGood[] Goods { get; private set; } = new VirtualGood[0];
-		public static VirtualCategory[] Categories { get; private set; } = new VirtualCategory[0];
 
 		public static void Initialize(IStoreAssets storeAssets)
 		{
@@ -110,9 +108,7 @@ namespace Soomla.Store
 					throw new ArgumentException("Category " + category.Name + " names " + unknown + ", which is not one of the goods");
 				}
 			}
-			Currencies = storeAssets.GetCurrencies();
 			Goods = goods;
-			Categories = storeAssets.GetCategories();
 		}
 	}
 }

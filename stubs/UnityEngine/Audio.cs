@@ -6,14 +6,13 @@ namespace UnityEngine
 	public class AudioClip : Object
 	{
 		public int samples { get; private set; }
-		public int channels { get; private set; }
 		public int frequency { get; private set; }
 		public float length => frequency > 0 ? (float)samples / frequency : 0;
 
 		AudioClip() { }
 
 		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
-			new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
+			new AudioClip { name = name, samples = lengthSamples, frequency = frequency };
 	}
 
 	public class AudioSource : Behaviour
@@ -26,7 +25,6 @@ namespace UnityEngine
 		float _position, _oneShotLeft, _lastRealtime;
 
 		public bool isPlaying => _playing || _oneShotLeft > 0;
-		public float time => _position;
 
 		public void Play()
 		{
@@ -42,8 +40,6 @@ namespace UnityEngine
 			_oneShotLeft = 0;
 			_position = 0;
 		}
-
-		public void Pause() => _playing = false;
 
 		public void PlayOneShot(AudioClip oneShot, float volumeScale = 1)
 		{
@@ -97,7 +93,7 @@ namespace UnityEngine
 		float _lastRealtime = -1;
 		public float speed = 1;
 
-		// Host: when the parameter changes (a trigger or Play(state): every time), after delay seconds of unscaled time
+		// Host: when the parameter changes (a trigger: every time), after delay seconds of unscaled time
 		// (over speed) the GameObject gets SendMessage(message, argument). "Name=value" fires only for that value.
 		public void HostAddEvent(string parameter, float delay, string message, object argument = null)
 		{
@@ -122,11 +118,7 @@ namespace UnityEngine
 		public bool GetBool(string name) => Get<bool>(name);
 		public void SetInteger(string name, int value) => Set(name, value, false);
 		public int GetInteger(string name) => Get<int>(name);
-		public void SetFloat(string name, float value) => Set(name, value, false);
-		public float GetFloat(string name) => Get<float>(name);
 		public void SetTrigger(string name) => Set(name, true, true);
-
-		public void Play(string stateName) => Set(stateName, true, true);
 
 		void OnEnable() => _lastRealtime = -1;
 

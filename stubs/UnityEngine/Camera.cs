@@ -4,27 +4,23 @@ namespace UnityEngine
 {
 	public static class Screen
 	{
-		public static int width { get; private set; } = 1280;
-		public static int height { get; private set; } = 720;
+		public static int width => 1280;
+		public static int height => 720;
 		public static int sleepTimeout { get; set; }
-		public static void HostSetSize(int w, int h) { width = w; height = h; }
 	}
 
 	public static class SleepTimeout
 	{
-		public const int NeverSleep = -1, SystemSetting = -2;
+		public const int NeverSleep = -1;
 	}
 
 	public class Camera : Behaviour
 	{
 		public float fieldOfView = 60;
-		public float nearClipPlane = 0.3f;
 		public bool orthographic;
 		public float orthographicSize = 5;
-		public float depth;
 		public Rect rect = new Rect(0, 0, 1, 1);
 		public RenderTexture targetTexture;
-		float _aspect = -1;
 
 		public static Camera main
 		{
@@ -37,7 +33,7 @@ namespace UnityEngine
 			}
 		}
 
-		public Rect pixelRect
+		Rect pixelRect
 		{
 			get
 			{
@@ -45,7 +41,7 @@ namespace UnityEngine
 				return new Rect(rect.x * w, rect.y * h, rect.width * w, rect.height * h);
 			}
 		}
-		public float aspect { get { return _aspect > 0 ? _aspect : pixelRect.width / pixelRect.height; } set { _aspect = value; } }
+		float aspect => pixelRect.width / pixelRect.height;
 
 		// Half the view height at a distance along the view direction.
 		float HalfHeight(float distance) => orthographic ? orthographicSize : distance * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
@@ -78,12 +74,6 @@ namespace UnityEngine
 		public Vector3 WorldToScreenPoint(Vector3 p) => ViewportToScreenPoint(WorldToViewportPoint(p));
 		public Vector3 ScreenToWorldPoint(Vector3 s) => ViewportToWorldPoint(ScreenToViewportPoint(s));
 
-		public Ray ScreenPointToRay(Vector3 s)
-		{
-			Vector3 p = ScreenToWorldPoint(new Vector3(s.x, s.y, nearClipPlane));
-			return new Ray(p, orthographic ? transform.rotation * Vector3.forward : p - transform.position);
-		}
-
 		// Nothing is drawn; a render into a target leaves it cleared.
 		public void Render()
 		{
@@ -94,7 +84,7 @@ namespace UnityEngine
 
 	public static class GL
 	{
-		public const int LINES = 1, LINE_STRIP = 2, TRIANGLES = 4, TRIANGLE_STRIP = 5, QUADS = 7;
+		public const int LINES = 1, TRIANGLE_STRIP = 5;
 		public static void Begin(int mode) { }
 		public static void End() { }
 		public static void Color(Color c) { }
@@ -104,5 +94,5 @@ namespace UnityEngine
 
 namespace UnityEngine.Rendering
 {
-	public enum BlendMode { Zero = 0, One = 1, DstColor = 2, SrcColor = 3, OneMinusDstColor = 4, SrcAlpha = 5, OneMinusSrcColor = 6, DstAlpha = 7, OneMinusDstAlpha = 8, SrcAlphaSaturate = 9, OneMinusSrcAlpha = 10 }
+	public enum BlendMode { Zero, One }
 }

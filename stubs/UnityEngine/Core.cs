@@ -9,29 +9,25 @@ namespace UnityEngine
 {
 	public static class Time
 	{
-		public const float FrameTime = 1f / 60f;
+		const float FrameTime = 1f / 60f;
 		internal static float _fixedAcc;
 		public static float time { get; private set; }
 		public static float deltaTime { get; private set; }
-		public static float unscaledTime { get; private set; }
 		public static float unscaledDeltaTime { get; private set; }
-		public static float realtimeSinceStartup { get { return unscaledTime; } }
-		public static float timeSinceLevelLoad { get { return time - _levelStart; } }
+		public static float realtimeSinceStartup { get; private set; }
 		public static float fixedDeltaTime = FrameTime;
 		public static float timeScale = 1f;
-		public static int frameCount { get { return EngineHost.FrameCount; } }
-		internal static float _levelStart;
 
 		internal static void Reset()
 		{
-			time = deltaTime = unscaledTime = unscaledDeltaTime = _fixedAcc = _levelStart = 0;
+			time = deltaTime = realtimeSinceStartup = unscaledDeltaTime = _fixedAcc = 0;
 			fixedDeltaTime = FrameTime;
 			timeScale = 1f;
 		}
 		internal static void Advance()
 		{
 			unscaledDeltaTime = FrameTime;
-			unscaledTime += FrameTime;
+			realtimeSinceStartup += FrameTime;
 			deltaTime = FrameTime * timeScale;
 			time += deltaTime;
 		}
@@ -47,11 +43,10 @@ namespace UnityEngine
 		Joystick1Button5, Joystick1Button6, Joystick1Button7, Joystick1Button8, Joystick1Button9
 	}
 
-	// Input is state the host sets; presses and releases are derived once a frame.
+	// Input is state the host sets; presses and touch phases are derived once a frame.
 	public static class Input
 	{
-		static readonly HashSet<KeyCode> _held = new HashSet<KeyCode>(), _last = new HashSet<KeyCode>(),
-			_down = new HashSet<KeyCode>(), _up = new HashSet<KeyCode>();
+		static readonly HashSet<KeyCode> _held = new HashSet<KeyCode>(), _last = new HashSet<KeyCode>(), _down = new HashSet<KeyCode>();
 		static bool _touchHeld, _touchWas;
 		static Vector2 _touchPos, _touchLast;
 		static Touch[] _touches = new Touch[0];
@@ -59,13 +54,9 @@ namespace UnityEngine
 		public static Vector3 mousePosition { get; private set; }
 		public static Touch[] touches { get { return (Touch[])_touches.Clone(); } }
 		public static int touchCount { get { return _touches.Length; } }
-		public static Touch GetTouch(int index) { return _touches[index]; }
 		public static bool GetKey(KeyCode key) { return _last.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return _down.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return _up.Contains(key); }
-		public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
 		public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
-		public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
 
 		public static void HostSetKey(KeyCode key, bool held) { if (held) _held.Add(key); else _held.Remove(key); }
 		public static void HostSetMouse(Vector3 position, bool button0Held) { mousePosition = position; HostSetKey(KeyCode.Mouse0, button0Held); }
@@ -73,7 +64,7 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
-			_held.Clear(); _last.Clear(); _down.Clear(); _up.Clear();
+			_held.Clear(); _last.Clear(); _down.Clear();
 			_touchHeld = _touchWas = false;
 			_touches = new Touch[0];
 			mousePosition = Vector3.zero;
@@ -81,18 +72,16 @@ namespace UnityEngine
 
 		internal static void BeginFrame()
 		{
-			_down.Clear(); _up.Clear();
+			_down.Clear();
 			_down.UnionWith(_held.Except(_last));
-			_up.UnionWith(_last.Except(_held));
 			_last.Clear(); _last.UnionWith(_held);
 			if (!_touchHeld && !_touchWas) _touches = new Touch[0];
 			else
 			{
 				Touch t = new Touch();
 				t.position = _touchPos;
-				t.deltaPosition = _touchWas ? _touchPos - _touchLast : Vector2.zero;
 				t.phase = !_touchWas ? TouchPhase.Began : !_touchHeld ? TouchPhase.Ended
-					: t.deltaPosition == Vector2.zero ? TouchPhase.Stationary : TouchPhase.Moved;
+					: _touchPos == _touchLast ? TouchPhase.Stationary : TouchPhase.Moved;
 				_touches = new[] { t };
 			}
 			_touchWas = _touchHeld;
@@ -100,16 +89,12 @@ namespace UnityEngine
 		}
 	}
 
-	public enum RuntimePlatform { LinuxPlayer }
-
 	public static class Application
 	{
 		public static string persistentDataPath { get; private set; }
 		public static int loadedLevel { get; internal set; }
 		public static string loadedLevelName { get { return EngineHost.SceneName(loadedLevel); } }
 		public static bool isMobilePlatform { get { return false; } }
-		public static bool isEditor { get { return false; } }
-		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
 
 		internal static void Reset(string path)
 		{
@@ -120,7 +105,6 @@ namespace UnityEngine
 
 		public static void LoadLevel(int index) { EngineHost.RequestLoad(index, index); }
 		public static void LoadLevel(string name) { EngineHost.RequestLoad(EngineHost.SceneIndex(name), name); }
-		public static AsyncOperation LoadLevelAsync(int index) { return EngineHost.RequestLoad(index, index); }
 		public static AsyncOperation LoadLevelAsync(string name) { return EngineHost.RequestLoad(EngineHost.SceneIndex(name), name); }
 		public static void Quit() { EngineHost.QuitRequested = true; }
 	}
@@ -144,43 +128,24 @@ namespace UnityEngine
 		}
 		static string FilePath { get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"); } }
 
-		static void Set(string key, string typed) { Data[key] = typed; Save(); }
+		static void Set(string key, string typed) { Data[key] = typed; File.WriteAllText(FilePath, JsonSerializer.Serialize(_data)); }
 		static string Get(string key, char type)
 		{
 			return Data.TryGetValue(key, out string v) && v[0] == type ? v.Substring(2) : null;
 		}
 
 		public static void SetInt(string key, int value) { Set(key, "i:" + value); }
-		public static void SetFloat(string key, float value) { Set(key, "f:" + value.ToString("R", System.Globalization.CultureInfo.InvariantCulture)); }
 		public static void SetString(string key, string value) { Set(key, "s:" + value); }
 		public static int GetInt(string key, int defaultValue = 0) { string v = Get(key, 'i'); return v == null ? defaultValue : int.Parse(v); }
-		public static float GetFloat(string key, float defaultValue = 0f)
-		{
-			string v = Get(key, 'f');
-			return v == null ? defaultValue : float.Parse(v, System.Globalization.CultureInfo.InvariantCulture);
-		}
 		public static string GetString(string key, string defaultValue = "") { return Get(key, 's') ?? defaultValue; }
-		public static bool HasKey(string key) { return Data.ContainsKey(key); }
-		public static void DeleteKey(string key) { if (Data.Remove(key)) Save(); }
-		public static void DeleteAll() { Data.Clear(); Save(); }
-		public static void Save() { File.WriteAllText(FilePath, JsonSerializer.Serialize(Data)); }
 	}
 
 	public static class Debug
 	{
 		public static bool isDebugBuild { get { return false; } }
 		public static void Log(object message) { Console.WriteLine(message); }
-		public static void Log(object message, Object context) { Log(message); }
-		public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
-		public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
-		public static void LogWarning(object message, Object context) { LogWarning(message); }
 		public static void LogError(object message) { Console.WriteLine("Error: " + message); }
-		public static void LogError(object message, Object context) { LogError(message); }
-		public static void LogException(Exception exception)
-		{
-			EngineHost.Exceptions.Add(exception);
-			Console.WriteLine("Exception: " + exception);
-		}
+		public static void LogException(Exception exception) { Console.WriteLine("Exception: " + exception); }
 	}
 
 	public static class LayerMask
@@ -197,11 +162,9 @@ namespace UnityEngine
 	public class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
 	[AttributeUsage(AttributeTargets.Field)]
 	public class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-	public class RequireComponent : Attribute { public RequireComponent(Type type) { } }
 }
 
-namespace UnityEngine.SceneManagement { public struct Scene { public string name; } }
+namespace UnityEngine.SceneManagement { public struct Scene { } }
 namespace UnityEngine.Serialization
 {
 	[AttributeUsage(AttributeTargets.Field)]

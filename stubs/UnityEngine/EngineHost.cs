@@ -19,22 +19,19 @@ namespace UnityEngine
 		internal static int _suspend;
 
 		public static bool QuitRequested { get; internal set; }
-		public static int FrameCount { get; private set; }
-		// Exceptions thrown by scripts (logged, as Unity does, and kept here for tests).
-		public static readonly List<Exception> Exceptions = new List<Exception>();
 
 		public static void Reset(string persistentDataPath)
 		{
 			foreach (GameObject g in _objects) { g._destroyed = true; g._components.ForEach(c => c._destroyed = true); }
-			_objects.Clear(); _coroutines.Clear(); _scenes.Clear(); _doomed.Clear(); Exceptions.Clear();
-			_load = null; _suspend = 0; QuitRequested = false; FrameCount = 0;
+			_objects.Clear(); _coroutines.Clear(); _scenes.Clear(); _doomed.Clear();
+			_load = null; _suspend = 0; QuitRequested = false;
 			Time.Reset(); Input.Reset(); Physics2DHost.Reset(); Random.HostReset();
 			Application.Reset(persistentDataPath);
 			PlayerPrefs._data = null;
 		}
 
 		public static void RegisterScene(string name, Action build) { _scenes.Add(new KeyValuePair<string, Action>(name, build)); }
-		public static string SceneName(int index) { return index >= 0 && index < _scenes.Count ? _scenes[index].Key : null; }
+		internal static string SceneName(int index) { return index >= 0 && index < _scenes.Count ? _scenes[index].Key : null; }
 		internal static int SceneIndex(string name) { return _scenes.FindIndex(s => s.Key == name); }
 
 		// Unloads the scene and builds scene `index` at once (Application.LoadLevel does this at the end of the frame).
@@ -43,7 +40,6 @@ namespace UnityEngine
 			foreach (GameObject g in _objects.ToArray())
 				if (g.transform.parent is null && !g._keep) DestroyNow(g);
 			Application.loadedLevel = index;
-			Time._levelStart = Time.time;
 			_suspend++;
 			try { _scenes[index].Value(); }
 			catch (Exception e) { Debug.LogException(e); }
@@ -66,7 +62,6 @@ namespace UnityEngine
 
 		public static void Step()
 		{
-			FrameCount++;
 			Time.Advance();
 			Input.BeginFrame();
 			foreach (Component c in Components())

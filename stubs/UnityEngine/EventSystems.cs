@@ -20,8 +20,6 @@ namespace UnityEngine.EventSystems
 
 	public class PointerEventData : BaseEventData
 	{
-		public enum InputButton { Left, Right, Middle }
-		public InputButton button;
 		public Vector2 position, delta, pressPosition;
 		public GameObject pointerPress, pointerDrag;
 		public RaycastResult pointerCurrentRaycast;
@@ -34,7 +32,6 @@ namespace UnityEngine.EventSystems
 	public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
 	public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
 	public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
-	public interface IInitializePotentialDragHandler : IEventSystemHandler { void OnInitializePotentialDrag(PointerEventData eventData); }
 	public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
 	public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
 	public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
@@ -48,7 +45,6 @@ namespace UnityEngine.EventSystems
 		public static readonly EventFunction<IPointerDownHandler> pointerDownHandler = (h, d) => h.OnPointerDown((PointerEventData)d);
 		public static readonly EventFunction<IPointerUpHandler> pointerUpHandler = (h, d) => h.OnPointerUp((PointerEventData)d);
 		public static readonly EventFunction<IPointerClickHandler> pointerClickHandler = (h, d) => h.OnPointerClick((PointerEventData)d);
-		public static readonly EventFunction<IInitializePotentialDragHandler> initializePotentialDrag = (h, d) => h.OnInitializePotentialDrag((PointerEventData)d);
 		public static readonly EventFunction<IBeginDragHandler> beginDragHandler = (h, d) => h.OnBeginDrag((PointerEventData)d);
 		public static readonly EventFunction<IDragHandler> dragHandler = (h, d) => h.OnDrag((PointerEventData)d);
 		public static readonly EventFunction<IEndDragHandler> endDragHandler = (h, d) => h.OnEndDrag((PointerEventData)d);
@@ -90,12 +86,11 @@ namespace UnityEngine.EventSystems
 
 	public enum EventTriggerType
 	{
-		PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick, Drag, Drop, Scroll, UpdateSelected,
-		Select, Deselect, Move, InitializePotentialDrag, BeginDrag, EndDrag, Submit, Cancel
+		PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick, Drag, BeginDrag, EndDrag
 	}
 
 	public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler,
-		IPointerClickHandler, IInitializePotentialDragHandler, IBeginDragHandler, IDragHandler, IEndDragHandler
+		IPointerClickHandler, IBeginDragHandler, IDragHandler, IEndDragHandler
 	{
 		public class TriggerEvent : UnityEvent<BaseEventData> { }
 
@@ -120,7 +115,6 @@ namespace UnityEngine.EventSystems
 		public virtual void OnPointerDown(PointerEventData eventData) { Run(EventTriggerType.PointerDown, eventData); }
 		public virtual void OnPointerUp(PointerEventData eventData) { Run(EventTriggerType.PointerUp, eventData); }
 		public virtual void OnPointerClick(PointerEventData eventData) { Run(EventTriggerType.PointerClick, eventData); }
-		public virtual void OnInitializePotentialDrag(PointerEventData eventData) { Run(EventTriggerType.InitializePotentialDrag, eventData); }
 		public virtual void OnBeginDrag(PointerEventData eventData) { Run(EventTriggerType.BeginDrag, eventData); }
 		public virtual void OnDrag(PointerEventData eventData) { Run(EventTriggerType.Drag, eventData); }
 		public virtual void OnEndDrag(PointerEventData eventData) { Run(EventTriggerType.EndDrag, eventData); }
@@ -131,15 +125,11 @@ namespace UnityEngine.EventSystems
 	{
 		static PointerEventData _pointer;
 
-		// Screen-space corners of a rect: world x,y for overlay canvases, else through the canvas camera.
+		// Screen-space corners of a rect: canvases are screen-space overlays, so its world x,y.
 		static Vector3[] ScreenCorners(RectTransform rt)
 		{
 			Vector3[] c = new Vector3[4];
 			rt.GetWorldCorners(c);
-			Canvas canvas = rt.GetComponentInParent<Canvas>();
-			if (canvas != null && canvas.renderMode != RenderMode.ScreenSpaceOverlay && canvas.worldCamera != null)
-				for (int i = 0; i < 4; i++)
-					c[i] = canvas.worldCamera.WorldToScreenPoint(c[i]);
 			return c;
 		}
 
@@ -156,28 +146,12 @@ namespace UnityEngine.EventSystems
 			return pos + neg > 0 && (pos == 0 || neg == 0);
 		}
 
-		static bool BlocksRaycasts(Transform t)
-		{
-			for (; t != null; t = t.parent)
-			{
-				CanvasGroup g = t.GetComponent<CanvasGroup>();
-				if (g != null && g.enabled && !g.blocksRaycasts)
-					return false;
-			}
-			return true;
-		}
-
 		// Hierarchy order as a path: root creation order, then sibling indices down to the object.
 		static List<int> Order(Transform t)
 		{
 			List<int> path = new List<int>();
 			for (; t.parent != null; t = t.parent)
-			{
-				int i = 0;
-				while (t.parent.GetChild(i) != t)
-					i++;
-				path.Insert(0, i);
-			}
+				path.Insert(0, t.parent._children.IndexOf(t));
 			path.Insert(0, t.gameObject.GetInstanceID());
 			return path;
 		}
@@ -196,7 +170,7 @@ namespace UnityEngine.EventSystems
 			List<int> bestOrder = null;
 			foreach (Graphic g in Object.FindObjectsOfType<Graphic>())
 			{
-				if (!g.raycastTarget || !g.IsActive() || g.rectTransform == null || !BlocksRaycasts(g.transform) || !Inside(ScreenCorners(g.rectTransform), screenPos))
+				if (!g.raycastTarget || !g.IsActive() || g.rectTransform == null || !CanvasGroup.Allow(g.transform, c => c.blocksRaycasts) || !Inside(ScreenCorners(g.rectTransform), screenPos))
 					continue;
 				List<int> order = Order(g.transform);
 				if (best == null || IsAfter(order, bestOrder))
@@ -236,7 +210,6 @@ namespace UnityEngine.EventSystems
 			_pointer = d;
 			d.pointerPress = ExecuteEvents.ExecuteHierarchy(go, d, ExecuteEvents.pointerDownHandler) ?? ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
 			d.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler>(go);
-			ExecuteEvents.Execute(d.pointerDrag, d, ExecuteEvents.initializePotentialDrag);
 		}
 
 		// Up goes to the pressed object; click too when released over that same click handler; then end of drag.

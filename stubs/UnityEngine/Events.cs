@@ -10,7 +10,6 @@ namespace UnityEngine.Events
 	public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
 	public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 
-	[Serializable]
 	public abstract class UnityEventBase
 	{
 		internal readonly List<Delegate> _calls = new List<Delegate>();
@@ -23,7 +22,6 @@ namespace UnityEngine.Events
 		}
 	}
 
-	[Serializable]
 	public class UnityEvent : UnityEventBase
 	{
 		public void AddListener(UnityAction call) { Add(call); }
@@ -31,19 +29,10 @@ namespace UnityEngine.Events
 		public void Invoke() { Each<UnityAction>(c => c()); }
 	}
 
-	[Serializable]
 	public class UnityEvent<T0> : UnityEventBase
 	{
 		public void AddListener(UnityAction<T0> call) { Add(call); }
 		public void RemoveListener(UnityAction<T0> call) { Remove(call); }
 		public void Invoke(T0 arg0) { Each<UnityAction<T0>>(c => c(arg0)); }
-	}
-
-	[Serializable]
-	public class UnityEvent<T0, T1> : UnityEventBase
-	{
-		public void AddListener(UnityAction<T0, T1> call) { Add(call); }
-		public void RemoveListener(UnityAction<T0, T1> call) { Remove(call); }
-		public void Invoke(T0 arg0, T1 arg1) { Each<UnityAction<T0, T1>>(c => c(arg0, arg1)); }
 	}
 }

@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine: MonoBehaviour, coroutines and yield instructions.
 using System.Collections;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -13,9 +12,6 @@ namespace UnityEngine
 			c.Advance();
 			return c;
 		}
-		public void StopCoroutine(IEnumerator routine) { EngineHost._coroutines.RemoveAll(c => c._routine == routine); }
-		public void StopCoroutine(Coroutine routine) { EngineHost._coroutines.Remove(routine); }
-		public void StopAllCoroutines() { EngineHost._coroutines.RemoveAll(c => c._owner == this); }
 	}
 
 	public class YieldInstruction
@@ -65,15 +61,6 @@ namespace UnityEngine
 		public WaitForSeconds(float seconds) { _until = Time.time + seconds; }
 		internal override bool Waiting { get { return Time.time < _until - 1e-5f; } }
 	}
-
-	public sealed class WaitForSecondsRealtime : YieldInstruction
-	{
-		readonly float _until;
-		public WaitForSecondsRealtime(float seconds) { _until = Time.realtimeSinceStartup + seconds; }
-		internal override bool Waiting { get { return Time.realtimeSinceStartup < _until - 1e-5f; } }
-	}
-
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
 
 	public class AsyncOperation : YieldInstruction
 	{

@@ -5,8 +5,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-
 	public class Object
 	{
 		static int _nextId;
@@ -36,7 +34,6 @@ namespace UnityEngine
 
 		public static void Destroy(Object obj) { Destroy(obj, 0f); }
 		public static void Destroy(Object obj, float t) { if (!Dead(obj)) EngineHost.ScheduleDestroy(obj, t); }
-		public static void DestroyImmediate(Object obj) { if (!Dead(obj)) EngineHost.DestroyNow(obj); }
 		public static void DontDestroyOnLoad(Object obj)
 		{
 			GameObject go = obj as GameObject ?? (obj as Component)?.gameObject;
@@ -46,12 +43,7 @@ namespace UnityEngine
 		public static T FindObjectOfType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }
 		public static T[] FindObjectsOfType<T>() where T : Object
 		{
-			return EngineHost.Live().SelectMany(g => g._components).OfType<T>()
-				.Concat(EngineHost.Live().OfType<T>()).ToArray();
-		}
-		public static Object FindObjectOfType(Type type)
-		{
-			return EngineHost.Live().SelectMany(g => g._components).FirstOrDefault(type.IsInstanceOfType);
+			return EngineHost.Live().SelectMany(g => g._components).OfType<T>().ToArray();
 		}
 
 		public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original); }
@@ -99,7 +91,6 @@ namespace UnityEngine
 			_activeSelf = value;
 			EngineHost.Refresh(this);
 		}
-		public bool CompareTag(string t) { return tag == t; }
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(Type type)
@@ -124,7 +115,6 @@ namespace UnityEngine
 		public T GetComponent<T>() { return _components.OfType<T>().FirstOrDefault(c => !((Component)(object)c)._destroyed); }
 		public T[] GetComponents<T>() { return _components.Where(c => !c._destroyed).OfType<T>().ToArray(); }
 		public T GetComponentInChildren<T>() { return GetComponentsInChildren<T>().FirstOrDefault(); }
-		public T GetComponentInChildren<T>(bool includeInactive) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive)
 		{
@@ -148,28 +138,13 @@ namespace UnityEngine
 			return default(T);
 		}
 
-		public void SendMessage(string methodName) { SendMessage(methodName, null); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+		public void SendMessage(string methodName, object value = null)
 		{
-			if (!Messages.Send(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
+			if (!Messages.Send(this, methodName, value))
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
 
-		public static GameObject Find(string name)
-		{
-			if (name.Contains('/'))
-			{
-				string[] parts = name.TrimStart('/').Split('/', 2);
-				foreach (GameObject r in EngineHost.Live().Where(g => g.transform.parent is null && g.name == parts[0]))
-				{
-					Transform c = r.transform.Find(parts[1]);
-					if (c != null && c.gameObject.activeInHierarchy) return c.gameObject;
-				}
-				return null;
-			}
-			return EngineHost.Live().FirstOrDefault(g => g.name == name);
-		}
-		public static GameObject FindWithTag(string tag) { return EngineHost.Live().FirstOrDefault(g => g.tag == tag); }
+		public static GameObject Find(string name) { return EngineHost.Live().FirstOrDefault(g => g.name == name); }
 	}
 
 	public class Component : Object
@@ -179,17 +154,11 @@ namespace UnityEngine
 
 		public GameObject gameObject { get { return _gameObject; } }
 		public Transform transform { get { return _gameObject.transform; } }
-		public string tag { get { return _gameObject.tag; } set { _gameObject.tag = value; } }
-		public bool CompareTag(string t) { return _gameObject.tag == t; }
-		public Component GetComponent(Type type) { return _gameObject.GetComponent(type); }
 		public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }
-		public T[] GetComponents<T>() { return _gameObject.GetComponents<T>(); }
 		public T GetComponentInChildren<T>() { return _gameObject.GetComponentInChildren<T>(); }
-		public T GetComponentInChildren<T>(bool includeInactive) { return _gameObject.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>() { return _gameObject.GetComponentsInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return _gameObject.GetComponentsInChildren<T>(includeInactive); }
 		public T GetComponentInParent<T>() { return _gameObject.GetComponentInParent<T>(); }
-		public void SendMessage(string methodName, object value = null) { _gameObject.SendMessage(methodName, value); }
 
 		internal virtual bool Enabled { get { return true; } }
 		internal bool Live { get { return !_destroyed && _gameObject.activeInHierarchy && Enabled; } }

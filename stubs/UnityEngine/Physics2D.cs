@@ -4,28 +4,19 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum ForceMode2D { Force, Impulse }
-
 	public class PhysicsMaterial2D : Object
 	{
-		public float friction = 0.4f, bounciness;
-		public PhysicsMaterial2D() { }
-		public PhysicsMaterial2D(string name) { this.name = name; }
+		public float friction = 0.4f;
 	}
 
 	public class Rigidbody2D : Component
 	{
 		public Vector2 velocity, centerOfMass;
-		public float angularVelocity, mass = 1f, gravityScale = 1f;
+		public float angularVelocity, mass = 1f;
 		public bool isKinematic, fixedAngle;
-		public Vector2 position { get { return transform.position; } set { transform.position = new Vector3(value.x, value.y, transform.position.z); } }
 		internal Vector2 _force;
-		// As in Unity, a force acts at the next physics step; an impulse at once.
-		public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force)
-		{
-			if (mode == ForceMode2D.Force) _force += force;
-			else velocity += force / mass;
-		}
+		// As in Unity, a force acts at the next physics step.
+		public void AddForce(Vector2 force) { _force += force; }
 	}
 
 	public abstract class Collider2D : Behaviour
@@ -36,17 +27,15 @@ namespace UnityEngine
 		public Rigidbody2D attachedRigidbody { get { return GetComponentInParent<Rigidbody2D>(); } }
 		// The collider's outline in its local space (before the offset).
 		internal abstract Vector2[] Outline();
-		public virtual Bounds bounds
+		public Bounds bounds
 		{
 			get
 			{
 				Vector2[] pts = Outline();
-				Bounds b = new Bounds(transform.TransformPoint(pts.Length > 0 ? pts[0] + offset : offset), Vector3.zero);
-				foreach (Vector2 p in pts) b.Encapsulate(transform.TransformPoint(p + offset));
-				return b;
+				return Bounds.Enclosing((pts.Length > 0 ? pts : new[] { Vector2.zero }).Select(p => transform.TransformPoint(p + offset)).ToArray());
 			}
 		}
-		public virtual bool OverlapPoint(Vector2 point)
+		public bool OverlapPoint(Vector2 point)
 		{
 			Vector2 p = (Vector2)transform.InverseTransformPoint(point) - offset;
 			Vector2[] v = Outline();
@@ -80,9 +69,6 @@ namespace UnityEngine
 	public class PolygonCollider2D : Collider2D
 	{
 		public Vector2[] points = new Vector2[0];
-		public int pathCount { get { return 1; } }
-		public Vector2[] GetPath(int index) { return (Vector2[])points.Clone(); }
-		public void SetPath(int index, Vector2[] path) { points = (Vector2[])path.Clone(); }
 		internal override Vector2[] Outline() { return points; }
 	}
 
@@ -94,17 +80,13 @@ namespace UnityEngine
 	public struct ContactPoint2D
 	{
 		public Vector2 point, normal;
-		public Collider2D collider, otherCollider;
 	}
 
 	public class Collision2D
 	{
-		public Collider2D collider, otherCollider;
-		public Rigidbody2D rigidbody;
+		public Collider2D collider;
 		public ContactPoint2D[] contacts;
-		public Vector2 relativeVelocity;
 		public GameObject gameObject { get { return collider.gameObject; } }
-		public Transform transform { get { return collider.transform; } }
 	}
 
 	// One physics step: move the bodies, apply area effectors, send contact messages for overlapping bounds.
@@ -173,13 +155,7 @@ namespace UnityEngine
 			Vector3 min = Vector3.Max(s.min, o.min), max = Vector3.Min(s.max, o.max);
 			Vector2 d = s.center - o.center;
 			Vector2 normal = max.x - min.x < max.y - min.y ? new Vector2(d.x < 0 ? -1 : 1, 0) : new Vector2(0, d.y < 0 ? -1 : 1);
-			Rigidbody2D rs = self.attachedRigidbody, ro = other.attachedRigidbody;
-			return new Collision2D
-			{
-				collider = other, otherCollider = self, rigidbody = ro,
-				relativeVelocity = (ro == null ? Vector2.zero : ro.velocity) - (rs == null ? Vector2.zero : rs.velocity),
-				contacts = new[] { new ContactPoint2D { point = (min + max) / 2, normal = normal, collider = other, otherCollider = self } }
-			};
+			return new Collision2D { collider = other, contacts = new[] { new ContactPoint2D { point = (min + max) / 2, normal = normal } } };
 		}
 	}
 }

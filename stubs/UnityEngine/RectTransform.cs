@@ -1,8 +1,6 @@
 // Stand-in for the Unity engine: RectTransform, Canvas and CanvasGroup (UI layout rectangles, no rendering).
 namespace UnityEngine
 {
-	public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
-
 	public class RectTransform : Transform
 	{
 		public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
@@ -54,7 +52,6 @@ namespace UnityEngine
 
 	public class Canvas : Behaviour
 	{
-		public RenderMode renderMode { get; set; }
 		public Camera worldCamera { get; set; }
 	}
 
@@ -63,5 +60,17 @@ namespace UnityEngine
 		public float alpha { get; set; } = 1f;
 		public bool interactable { get; set; } = true;
 		public bool blocksRaycasts { get; set; } = true;
+
+		// False when an enabled group on t or up its parents has the flag off.
+		internal static bool Allow(Transform t, System.Func<CanvasGroup, bool> flag)
+		{
+			for (; t != null; t = t.parent)
+			{
+				CanvasGroup g = t.GetComponent<CanvasGroup>();
+				if (g != null && g.enabled && !flag(g))
+					return false;
+			}
+			return true;
+		}
 	}
 }

@@ -48,11 +48,7 @@ namespace UnityEngine
 		}
 	}
 
-	public class SkinnedMeshRenderer : Renderer
-	{
-		public Mesh sharedMesh;
-		internal override Bounds WorldBounds() => sharedMesh != null ? Through(sharedMesh.bounds) : base.WorldBounds();
-	}
+	public class SkinnedMeshRenderer : Renderer { }
 
 	public class SpriteRenderer : Renderer
 	{
@@ -70,16 +66,13 @@ namespace UnityEngine
 		public int positionCount { get { return _positions.Length; } set { Array.Resize(ref _positions, value); } }
 		public void SetVertexCount(int count) => positionCount = count;
 		public void SetPosition(int index, Vector3 position) => _positions[index] = position;
-		public Vector3 GetPosition(int index) => _positions[index];
 		public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
 
 		internal override Bounds WorldBounds()
 		{
 			if (_positions.Length == 0)
 				return base.WorldBounds();
-			Bounds b = new Bounds(_positions[0], Vector3.zero);
-			foreach (Vector3 p in _positions)
-				b.Encapsulate(p);
+			Bounds b = Bounds.Enclosing(_positions);
 			return useWorldSpace ? b : Through(b);
 		}
 	}
@@ -87,70 +80,21 @@ namespace UnityEngine
 	public class MeshFilter : Component
 	{
 		public Mesh sharedMesh;
-
-		// As in Unity, reading mesh gives this filter its own copy of a shared mesh.
-		public Mesh mesh
-		{
-			get
-			{
-				if (sharedMesh == null || sharedMesh.Owner != this)
-					sharedMesh = sharedMesh == null ? new Mesh() : sharedMesh.Copy();
-				sharedMesh.Owner = this;
-				return sharedMesh;
-			}
-			set { sharedMesh = value; }
-		}
+		public Mesh mesh { set { sharedMesh = value; } }
 	}
 
 	public class Mesh : Object
 	{
-		internal MeshFilter Owner;
-		Vector3[] _vertices = new Vector3[0], _normals = new Vector3[0];
+		Vector3[] _vertices = new Vector3[0];
 		Vector2[] _uv = new Vector2[0];
-		Color[] _colors = new Color[0];
 		int[] _triangles = new int[0];
 		public Bounds bounds;
 
 		public Vector3[] vertices { get { return (Vector3[])_vertices.Clone(); } set { _vertices = (Vector3[])value.Clone(); RecalculateBounds(); } }
-		public Vector3[] normals { get { return (Vector3[])_normals.Clone(); } set { _normals = (Vector3[])value.Clone(); } }
 		public Vector2[] uv { get { return (Vector2[])_uv.Clone(); } set { _uv = (Vector2[])value.Clone(); } }
-		public Color[] colors { get { return (Color[])_colors.Clone(); } set { _colors = (Color[])value.Clone(); } }
 		public int[] triangles { get { return (int[])_triangles.Clone(); } set { _triangles = (int[])value.Clone(); } }
 
-		public void Clear()
-		{
-			_vertices = _normals = new Vector3[0];
-			_uv = new Vector2[0];
-			_colors = new Color[0];
-			_triangles = new int[0];
-			bounds = default;
-		}
-
-		public void RecalculateBounds()
-		{
-			bounds = _vertices.Length == 0 ? default : new Bounds(_vertices[0], Vector3.zero);
-			foreach (Vector3 v in _vertices)
-				bounds.Encapsulate(v);
-		}
-
-		// Each vertex gets the normalized sum of the normals of the triangles that use it.
-		public void RecalculateNormals()
-		{
-			Vector3[] n = new Vector3[_vertices.Length];
-			for (int i = 0; i + 2 < _triangles.Length; i += 3)
-			{
-				int a = _triangles[i], b = _triangles[i + 1], c = _triangles[i + 2];
-				Vector3 face = Vector3.Cross(_vertices[b] - _vertices[a], _vertices[c] - _vertices[a]);
-				n[a] += face;
-				n[b] += face;
-				n[c] += face;
-			}
-			for (int i = 0; i < n.Length; i++)
-				n[i] = n[i].normalized;
-			_normals = n;
-		}
-
-		internal Mesh Copy() => Instantiate(this);
+		public void RecalculateBounds() { bounds = Bounds.Enclosing(_vertices); }
 	}
 
 	public class Material : Object
@@ -183,13 +127,10 @@ namespace UnityEngine
 		public float GetFloat(string name) => Get(name, 0f);
 		public void SetInt(string name, int value) => SetFloat(name, value);
 		public int GetInt(string name) => (int)GetFloat(name);
-		public void SetTexture(string name, Texture value) => _properties[name] = value;
-		public Texture GetTexture(string name) => Get<Texture>(name, null);
 		public void SetTextureOffset(string name, Vector2 value) => _properties[name + "_Offset"] = value;
 		public Vector2 GetTextureOffset(string name) => Get(name + "_Offset", Vector2.zero);
 
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
 	}
 
@@ -199,7 +140,7 @@ namespace UnityEngine
 		public static Shader Find(string name) => new Shader { name = name };
 	}
 
-	public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+	public enum TextureFormat { RGB24 = 3, ARGB32 = 5 }
 
 	public class Texture : Object
 	{
@@ -218,13 +159,8 @@ namespace UnityEngine
 	public class RenderTexture : Texture
 	{
 		public static RenderTexture active;
-		public int depth;
 
-		public RenderTexture(int width, int height, int depth)
-		{
-			Resize(width, height);
-			this.depth = depth;
-		}
+		public RenderTexture(int width, int height, int depth) { Resize(width, height); }
 
 		internal void Clear(Color c) => Array.Fill(Pixels, c);
 	}
@@ -232,30 +168,15 @@ namespace UnityEngine
 	public class Texture2D : Texture
 	{
 		const int Magic = 0x54474F4F;
-		public TextureFormat format;
 
-		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
-		public Texture2D(int width, int height, TextureFormat format, bool mipChain)
-		{
-			Resize(width, height);
-			this.format = format;
-		}
+		public Texture2D(int width, int height) { Resize(width, height); }
+		public Texture2D(int width, int height, TextureFormat format, bool mipChain) { Resize(width, height); }
 
 		public void SetPixel(int x, int y, Color c)
 		{
 			if (x >= 0 && y >= 0 && x < width && y < height)
 				Pixels[y * width + x] = c;
 		}
-		public Color[] GetPixels() => (Color[])Pixels.Clone();
-		public void SetPixels(Color[] colors)
-		{
-			if (colors.Length != Pixels.Length)
-				throw new ArgumentException("SetPixels: wrong size");
-			Array.Copy(colors, Pixels, colors.Length);
-		}
-
-		// Pixels live in memory only: there is nothing to upload.
-		public void Apply() { }
 
 		// Copies from RenderTexture.active; without one it reads the screen, where nothing is drawn (black).
 		public void ReadPixels(Rect source, int destX, int destY)
@@ -270,11 +191,8 @@ namespace UnityEngine
 				}
 		}
 
-		// The stand-in's own image encoding: magic, width, height, then RGBA bytes. JPG keeps no alpha.
-		public byte[] EncodeToPNG() => Encode(true);
-		public byte[] EncodeToJPG() => Encode(false);
-
-		byte[] Encode(bool alpha)
+		// The stand-in's own image encoding: magic, width, height, then RGBA bytes (JPG keeps no alpha).
+		public byte[] EncodeToJPG()
 		{
 			var s = new MemoryStream();
 			var w = new BinaryWriter(s);
@@ -282,7 +200,7 @@ namespace UnityEngine
 			w.Write(width);
 			w.Write(height);
 			foreach (Color c in Pixels)
-				w.Write(new[] { ToByte(c.r), ToByte(c.g), ToByte(c.b), alpha ? ToByte(c.a) : (byte)255 });
+				w.Write(new[] { ToByte(c.r), ToByte(c.g), ToByte(c.b), (byte)255 });
 			return s.ToArray();
 		}
 
@@ -304,7 +222,6 @@ namespace UnityEngine
 
 	public class Sprite : Object
 	{
-		public Texture2D texture { get; private set; }
 		public Rect rect { get; private set; }
 		public Vector2 pivot { get; private set; }
 		public float pixelsPerUnit { get; private set; }
@@ -313,16 +230,12 @@ namespace UnityEngine
 
 		// pivot is relative to the rect (0..1), as in Unity.
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100) =>
-			new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit };
+			new Sprite { rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit };
 
 		public Bounds bounds => new Bounds(new Vector3(rect.width / 2 - pivot.x, rect.height / 2 - pivot.y) / pixelsPerUnit, new Vector3(rect.width, rect.height) / pixelsPerUnit);
 	}
 
-	public class Font : Object
-	{
-		public Font() { }
-		public Font(string name) { this.name = name; }
-	}
+	public class Font : Object { }
 
 	public class TextMesh : Component
 	{

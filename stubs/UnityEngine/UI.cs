@@ -14,8 +14,6 @@ namespace UnityEngine.UI
 	public class Text : Graphic
 	{
 		public string text { get; set; } = "";
-		public Font font { get; set; }
-		public int fontSize { get; set; } = 14;
 	}
 
 	public class Image : Graphic
@@ -34,18 +32,12 @@ namespace UnityEngine.UI
 		// Off when this or a CanvasGroup up the parents is not interactable.
 		public virtual bool IsInteractable()
 		{
-			for (Transform t = transform; t != null; t = t.parent)
-			{
-				CanvasGroup g = t.GetComponent<CanvasGroup>();
-				if (g != null && g.enabled && !g.interactable)
-					return false;
-			}
-			return interactable;
+			return interactable && CanvasGroup.Allow(transform, g => g.interactable);
 		}
 
-		protected bool Accepts(PointerEventData eventData)
+		protected bool Accepts()
 		{
-			return eventData.button == PointerEventData.InputButton.Left && IsActive() && IsInteractable();
+			return IsActive() && IsInteractable();
 		}
 	}
 
@@ -56,7 +48,7 @@ namespace UnityEngine.UI
 
 		public virtual void OnPointerClick(PointerEventData eventData)
 		{
-			if (Accepts(eventData))
+			if (Accepts())
 				onClick.Invoke();
 		}
 	}
@@ -88,7 +80,7 @@ namespace UnityEngine.UI
 
 		public virtual void OnPointerClick(PointerEventData eventData)
 		{
-			if (Accepts(eventData))
+			if (Accepts())
 				isOn = !isOn;
 		}
 	}
@@ -138,7 +130,7 @@ namespace UnityEngine.UI
 		void SetFromPointer(PointerEventData eventData)
 		{
 			RectTransform rt = transform as RectTransform;
-			if (!Accepts(eventData) || rt == null || rt.rect.width <= 0f)
+			if (!Accepts() || rt == null || rt.rect.width <= 0f)
 				return;
 			Rect r = rt.rect;
 			value = Mathf.Lerp(_minValue, _maxValue, (rt.InverseTransformPoint(eventData.position).x - r.xMin) / r.width);
@@ -180,16 +172,9 @@ namespace UnityEngine.UI
 		Vector3 _contentStart;
 		bool _dragging;
 		public RectTransform content { get; set; }
-		public bool horizontal { get; set; } = true;
-		public bool vertical { get; set; } = true;
 
 		public float horizontalNormalizedPosition { get { return GetNormalized(0); } set { SetNormalized(0, value); } }
 		public float verticalNormalizedPosition { get { return GetNormalized(1); } set { SetNormalized(1, value); } }
-		public Vector2 normalizedPosition
-		{
-			get { return new Vector2(GetNormalized(0), GetNormalized(1)); }
-			set { SetNormalized(0, value.x); SetNormalized(1, value.y); }
-		}
 
 		static void Span(RectTransform rt, int axis, out float min, out float size)
 		{
@@ -236,12 +221,12 @@ namespace UnityEngine.UI
 		{
 			float viewMin, contentMin, hidden;
 			Measure(axis, out viewMin, out contentMin, out hidden);
-			return (axis == 0 ? horizontal : vertical) && hidden > 0f;
+			return hidden > 0f;
 		}
 
 		public virtual void OnBeginDrag(PointerEventData eventData)
 		{
-			_dragging = eventData.button == PointerEventData.InputButton.Left && IsActive() && content != null;
+			_dragging = IsActive() && content != null;
 			_pointerStart = eventData.position;
 			if (_dragging)
 				_contentStart = content.position;
