@@ -12,7 +12,6 @@ public class SFButtonTrigger : MonoBehaviour {
 	public bool AutoReset = false;
 	public bool AutoResetTarget = false;
 	public float AutoResetTime = 3;
-	public Animator anim;
 
 	bool _pressed = false;
 
@@ -37,10 +36,6 @@ public class SFButtonTrigger : MonoBehaviour {
 	void SetPressed(bool pressed, bool switchTarget)
 	{
 		_pressed = pressed;
-		if (anim != null)
-		{
-			anim.SetBool("Pressed", pressed);
-		}
 		if (!switchTarget)
 		{
 			return;

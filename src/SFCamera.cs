@@ -28,13 +28,9 @@ public class SFCamera : MonoBehaviour {
 
 	void LateUpdate()
 	{
-		if (_goo == null)
+		if (!FindGoo())
 		{
-			_goo = FindObjectOfType<SFGoo>();
-			if (_goo == null)
-			{
-				return;
-			}
+			return;
 		}
 		float zoom;
 		Vector3 target = GetTarget(out zoom);
@@ -48,6 +44,15 @@ public class SFCamera : MonoBehaviour {
 			shake = Mathf.Max(0, shake - t);
 		}
 		transform.position = pos;
+	}
+
+	bool FindGoo()
+	{
+		if (_goo == null)
+		{
+			_goo = FindObjectOfType<SFGoo>();
+		}
+		return _goo != null;
 	}
 
 	Vector3 GetTarget(out float zoom)
@@ -68,13 +73,9 @@ public class SFCamera : MonoBehaviour {
 
 	public void ResetPosition()
 	{
-		if (_goo == null)
+		if (!FindGoo())
 		{
-			_goo = FindObjectOfType<SFGoo>();
-			if (_goo == null)
-			{
-				return;
-			}
+			return;
 		}
 		float zoom;
 		Vector3 target = GetTarget(out zoom);

@@ -6,8 +6,6 @@ using UnityEngine;
 /// </summary>
 public class SFCheckPoint : MonoBehaviour {
 
-	public Animator anim;
-
 	static int _lastLevelId = -1;
 	static Vector3 _lastPosition;
 
@@ -26,14 +24,6 @@ public class SFCheckPoint : MonoBehaviour {
 		return _lastPosition;
 	}
 
-	void Start()
-	{
-		if (anim != null && IsLast())
-		{
-			anim.SetBool("active", true);
-		}
-	}
-
 	bool IsLast()
 	{
 		return _lastLevelId == Application.loadedLevel && _lastPosition == transform.position;
@@ -48,9 +38,5 @@ public class SFCheckPoint : MonoBehaviour {
 		_lastLevelId = Application.loadedLevel;
 		_lastPosition = transform.position;
 		SFDebug.Log("Checkpoint reached at " + _lastPosition);
-		if (anim != null)
-		{
-			anim.SetBool("active", true);
-		}
 	}
 }

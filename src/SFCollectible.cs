@@ -5,8 +5,6 @@ using UnityEngine;
 /// </summary>
 public class SFCollectible : MonoBehaviour {
 
-	public Animator anim;
-
 	bool _collected = false;
 
 	void Awake()
@@ -32,10 +30,6 @@ public class SFCollectible : MonoBehaviour {
 		}
 		_collected = true;
 		goo.CollectibleCount++;
-		if (anim != null)
-		{
-			anim.SetTrigger("collect");
-		}
 		gameObject.SetActive(false);
 	}
 }

@@ -11,7 +11,6 @@ public class SFEnemy : MonoBehaviour {
 	public bool CanBeKilledByTrap = true;
 	public int boss_hp = 0;
 	public bool BossVulnerable = false;
-	public Animator anim;
 	public float RemoveDelay = 1;
 
 	void Awake()
@@ -50,7 +49,7 @@ public class SFEnemy : MonoBehaviour {
 			ReduceHP();
 			goo.GooJump(Vector3.up * goo.JumpSpeed);
 		}
-		else if (!goo.IsInvincible())
+		else
 		{
 			goo.Injure();
 		}
@@ -82,10 +81,6 @@ public class SFEnemy : MonoBehaviour {
 			return;
 		}
 		Break();
-		if (anim != null)
-		{
-			anim.SetTrigger("die");
-		}
 		if (deformObject)
 		{
 			// Squashed flat.

@@ -90,11 +90,6 @@ public static class SFEventDelegator
 
 	private static Delegate Get(Enum id)
 	{
-		// Without a watcher nothing was registered in this run; what is kept is from an earlier one.
-		if (_watcher == null)
-		{
-			return null;
-		}
 		Delegate listeners;
 		_listeners.TryGetValue(id, out listeners);
 		return listeners;
@@ -106,10 +101,6 @@ public static class SFEventDelegator
 		{
 			return;
 		}
-		// The watcher lives as long as the game runs; a new one means a new run, so what an
-		// earlier run registered is gone.
-		_listeners.Clear();
-		_permanent.Clear();
 		GameObject go = new GameObject("SFEventDelegator");
 		UnityEngine.Object.DontDestroyOnLoad(go);
 		_watcher = go.AddComponent<LevelLoadWatcher>();

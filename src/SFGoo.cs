@@ -42,8 +42,6 @@ public class SFGoo : MonoBehaviour {
 	void Awake()
 	{
 		SFGooGlobals.IsBossLevel = false;
-		SFGooGlobals.Collectibles.RemoveAll(c => c == null);
-		SFGooGlobals.Enemies.RemoveAll(e => e == null);
 		List<Rigidbody2D> balls = new List<Rigidbody2D>();
 		foreach (Rigidbody2D rig in GetComponentsInChildren<Rigidbody2D>())
 		{

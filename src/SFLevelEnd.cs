@@ -5,14 +5,8 @@ using UnityEngine;
 /// </summary>
 public class SFLevelEnd : MonoBehaviour {
 
-	bool _reached = false;
-
 	void OnTriggerEnter2D(Collider2D coll)
 	{
-		if (_reached)
-		{
-			return;
-		}
 		SFGoo goo = coll.GetComponentInParent<SFGoo>();
 		if (goo == null || goo.IsDead())
 		{
@@ -21,7 +15,6 @@ public class SFLevelEnd : MonoBehaviour {
 		SFHUD hud = FindObjectOfType<SFHUD>();
 		if (hud != null)
 		{
-			_reached = true;
 			hud.ShowFinishMenu();
 		}
 	}

@@ -102,13 +102,7 @@ public class SFOrbsPainter : MonoBehaviour
 
 	public void Clear()
 	{
-		foreach (SFCollectible orb in Orbs.Values)
-		{
-			if (orb != null)
-			{
-				Destroy(orb.gameObject);
-			}
-		}
+		FreeOrbs.AddRange(Orbs.Values);
 		foreach (SFCollectible orb in FreeOrbs)
 		{
 			if (orb != null)

@@ -80,9 +80,9 @@ public class SFRectGizmo : MonoBehaviour
 		}
 		GL.Begin(GL.LINES);
 		GL.Color(CanEdit ? Color.yellow : Color.green);
+		int[] next = { 1, 3, 0, 2 };
 		for (int i = 0; i < 4; i++)
 		{
-			int[] next = { 1, 3, 0, 2 };
 			GL.Vertex(Corner(i));
 			GL.Vertex(Corner(next[i]));
 		}

@@ -167,7 +167,7 @@ public class SFSpline : MonoBehaviour
 		UpdateNormals(RenderPoints);
 	}
 
-	public static float SignedArea(IList<Vector2> pts)
+	static float SignedArea(IList<Vector2> pts)
 	{
 		float area = 0;
 		for (int i = 0; i < pts.Count; i++)
