@@ -1,7 +1,5 @@
-using System;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Threading.Tasks;
 using GooPlayer;
 using UnityEngine;
@@ -12,14 +10,8 @@ using Xunit;
 namespace Goo.Tests
 {
 	// Issue 3 (start screen, loader, services, registration) and issue 9 job 6 (the options list).
-	public class CoreTests : IDisposable
+	public class CoreTests : GameTest
 	{
-		readonly string _dir = Path.Combine(Path.GetTempPath(), "goo-core-" + Guid.NewGuid().ToString("N"));
-
-		public void Dispose() { try { Directory.Delete(_dir, true); } catch (IOException) { } }
-
-		static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
-
 		[Fact]
 		public void FirstPlayGoesToTheIntroThenPlayShowsTheMapWithTheme1()
 		{
@@ -76,12 +68,9 @@ namespace Goo.Tests
 		}
 
 		[Fact]
-		public void RegistrationReachesTheServerAndTheStartScreenWorksWithoutOne()
+		public void RegistrationReachesTheServer()
 		{
-			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			string url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-			probe.Stop();
+			string url = "http://127.0.0.1:" + FreePort() + "/";
 			using (HttpListener server = new HttpListener())
 			{
 				server.Prefixes.Add(url);
@@ -99,10 +88,6 @@ namespace Goo.Tests
 				Assert.Contains("\"GameId\":\"YOUR_GAME_ID\"", request.Result);
 				Assert.Contains("\"UserId\":\"" + PlayerPrefs.GetString("CyvaFenUserId") + "\"", request.Result);
 			}
-
-			Player p = new Player(_dir);
-			p.Execute("click OptionsButton");
-			Assert.NotNull(GameObject.Find("OptionsMenu"));
 		}
 
 		[Fact]

@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Linq;
 using GooPlayer;
@@ -8,16 +7,10 @@ using Object = UnityEngine.Object;
 
 namespace Goo.Tests
 {
-	public class EditorTests : IDisposable
+	// Issue 7: the level editor (placing, selecting, editing, painting, saving, loading and play-testing levels).
+	public class EditorTests : GameTest
 	{
-		readonly string _dir = Path.Combine(Path.GetTempPath(), "goo-editor-" + Guid.NewGuid().ToString("N"));
-		Player _p;
 		SFGooEditor _ed;
-
-		public void Dispose()
-		{
-			try { Directory.Delete(_dir, true); } catch (IOException) { }
-		}
 
 		// A new level from the lobby, in the editor.
 		void Editor()
@@ -26,8 +19,6 @@ namespace Goo.Tests
 			Run("click EditorButton", "wait 2", "click NewLevelButton", "type LevelNameField Test", "click PropertiesOk", "click EditButton", "wait 1.5");
 			_ed = Object.FindObjectOfType<SFGooEditor>();
 		}
-
-		void Run(params string[] lines) { foreach (string l in lines) _p.Execute(l); }
 
 		// Drags prefab `index` of a category to the screen point; returns the selection.
 		Transform Drop(string category, int index, int x, int y)
@@ -43,7 +34,7 @@ namespace Goo.Tests
 		// Level objects, not the panel prefabs.
 		static T[] All<T>() where T : Component { return Object.FindObjectsOfType<T>().Where(o => o.GetComponentInParent<SFPrefabCategory>() == null).ToArray(); }
 
-		static T Find<T>() where T : Component { return All<T>().FirstOrDefault(); }
+		static new T Find<T>() where T : Component { return All<T>().FirstOrDefault(); }
 
 		static GameObject[] Scene() { return All<SFEditorObject>().Select(o => o.gameObject).ToArray(); }
 

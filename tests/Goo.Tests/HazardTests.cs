@@ -3,7 +3,6 @@ using GooPlayer;
 using Soomla.Levelup;
 using UnityEngine;
 using Xunit;
-using static Goo.Tests.LevelTests;
 
 namespace Goo.Tests
 {
@@ -154,10 +153,10 @@ namespace Goo.Tests
 		[Fact]
 		public void Boss1TakesVulnerableSmashesBreaksAndFinishes()
 		{
-			_p = MapTests.OpenMap(_dir);
+			OpenMap();
 			for (int i = 1; i <= 3; i++)
-				MapTests.Complete(i);
-			_p = MapTests.OpenMap(_dir);
+				Complete(i);
+			OpenMap();
 			Run("click Level4", "wait 1", "click Level4ChallengeMode", "wait 3");
 			SFEnemy boss = Find<SFBoss1>().GetComponent<SFEnemy>();
 			SFHealthBar bar = Find<SFHealthBar>();

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using GooPlayer;
 using Soomla;
 using Soomla.Levelup;
@@ -9,25 +11,57 @@ using Xunit;
 
 namespace Goo.Tests
 {
-	// A fresh data folder for each test.
+	// A fresh data folder for each test, and what the tests share.
 	public abstract class GameTest : IDisposable
 	{
 		protected readonly string _dir = Path.Combine(Path.GetTempPath(), "goo-game-" + Guid.NewGuid().ToString("N"));
 		protected Player _p;
 
-		public void Dispose() { try { Directory.Delete(_dir, true); } catch (IOException) { } }
+		public virtual void Dispose() { try { Directory.Delete(_dir, true); } catch (IOException) { } }
 
 		protected void Run(params string[] lines) { foreach (string l in lines) _p.Execute(l); }
+
+		protected static int FreePort()
+		{
+			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			return port;
+		}
+
+		protected static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
+
+		protected static string Text(string name) { GameObject go = GameObject.Find(name); return go == null ? null : go.GetComponent<Text>().text; }
+
+		protected static SFMapScreen Map() { return Find<SFMapScreen>(); }
+
+		// Play on a new run (the map fades in for 3.5 s); a first play goes to the intro, so another run follows.
+		protected void OpenMap(string dir = null)
+		{
+			do
+			{
+				_p = new Player(dir ?? _dir);
+				Run("click PlayButton", "wait 4");
+			}
+			while (Application.loadedLevelName != "main");
+		}
+
+		// Ends a level through Soomla with all blobs and the given survival and time-trial scores (by default both missions met).
+		protected static void Complete(int id, double survival = 0, double time = 10)
+		{
+			Level level = SoomlaLevelUp.GetLevel("Level" + id);
+			level.Start();
+			SoomlaLevelUp.GetScore("CollectibleScore" + id).SetTempScore(100);
+			SoomlaLevelUp.GetScore("SurvivalScore" + id)?.SetTempScore(survival);
+			SoomlaLevelUp.GetScore("TimeTrialScore" + id)?.SetTempScore(time);
+			level.End(true);
+		}
 	}
 
 	// Issue 5: playing a level (goo, HUD, orbs, pause, hurt and death, checkpoints, the finish and its scores).
 	public class LevelTests : GameTest
 	{
-
-		internal static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
-
-		internal static string Text(string name) { return GameObject.Find(name).GetComponent<Text>().text; }
-
 		static string Record(string score) { return KeyValueStorage.GetValue("soomla.levelup.scores." + score + ".record"); }
 
 		// A first play of the game: the intro, then level 1 in normal mode.
@@ -124,7 +158,7 @@ namespace Goo.Tests
 			Assert.Equal(2, LevelStorage.GetTimesCompleted(SoomlaLevelUp.GetLevel("Level1")));
 			Assert.True(SoomlaLevelUp.GetGate("Gate2").IsOpen());
 
-			_p = MapTests.OpenMap(_dir);
+			OpenMap();
 			Run("click Level2", "wait 1");
 			Assert.True(GameObject.Find("Level2NormalMode").GetComponent<Button>().interactable);
 		}
@@ -132,9 +166,9 @@ namespace Goo.Tests
 		[Fact]
 		public void TheScoreIsThePercentOf80PercentOfTheOrbs()
 		{
-			_p = MapTests.OpenMap(_dir);
-			MapTests.Complete(1);
-			_p = MapTests.OpenMap(_dir);
+			OpenMap();
+			Complete(1);
+			OpenMap();
 			Run("click Level2", "wait 1", "click Level2NormalMode", "wait 3", "hold D 1");
 			int count = Find<SFGoo>().CollectibleCount;
 			Assert.InRange(count, 1, 7);
@@ -146,15 +180,10 @@ namespace Goo.Tests
 		// Level 2 with its normal and survival missions done, so its time trial is open.
 		void OpenTimeTrial()
 		{
-			_p = MapTests.OpenMap(_dir);
-			MapTests.Complete(1);
-			Level level = SoomlaLevelUp.GetLevel("Level2");
-			level.Start();
-			SoomlaLevelUp.GetScore("CollectibleScore2").SetTempScore(100);
-			SoomlaLevelUp.GetScore("SurvivalScore2").SetTempScore(0);
-			SoomlaLevelUp.GetScore("TimeTrialScore2").SetTempScore(100000);
-			level.End(true);
-			_p = MapTests.OpenMap(_dir);
+			OpenMap();
+			Complete(1);
+			Complete(2, time: 100000);
+			OpenMap();
 			Run("click Level2", "wait 1", "click Level2TimeTrialMode", "wait 3");
 			Assert.Equal("2", Application.loadedLevelName);
 		}
@@ -181,12 +210,19 @@ namespace Goo.Tests
 		}
 
 		[Fact]
+		public void FormatTimeShowsHoursOnlyFromOneHour()
+		{
+			Assert.Equal("01:15", SFGooGlobals.FormatTime(75));
+			Assert.Equal("01:02:05", SFGooGlobals.FormatTime(3725));
+		}
+
+		[Fact]
 		public void SurvivalRecordsItsScoreOnFinishing()
 		{
-			_p = MapTests.OpenMap(_dir);
-			MapTests.Complete(1);
-			MapTests.Complete(2, false);
-			_p = MapTests.OpenMap(_dir);
+			OpenMap();
+			Complete(1);
+			Complete(2, 1000, 100000);
+			OpenMap();
 			Run("click Level2", "wait 1", "click Level2SurvivalMode", "wait 3", "hold D 4", "wait 2");
 			Assert.True(SoomlaLevelUp.GetMission("SurvivalMission2").IsCompleted());
 			Assert.Equal("1/1", Text("EndResult"));

@@ -1,8 +1,5 @@
-using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using GooPlayer;
 using UnityEngine;
 using UnityEngine.UI;
@@ -11,40 +8,31 @@ using Xunit;
 namespace Goo.Tests
 {
 	// Issue 8: the editor lobby through the player, beside the level server stand-in run in-process.
-	public class LobbyTests : IDisposable
+	public class LobbyTests : GameTest
 	{
-		readonly string _root = Path.Combine(Path.GetTempPath(), "goo-lobby-" + Guid.NewGuid().ToString("N"));
 		readonly string _url;
 		readonly LevelServer _server;
-		Player _p;
 
 		public LobbyTests()
 		{
-			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
+			int port = FreePort();
 			_url = "http://127.0.0.1:" + port;
 			_server = new LevelServer(port);
 		}
 
-		public void Dispose()
+		public override void Dispose()
 		{
 			_server.Stop();
-			try { Directory.Delete(_root, true); } catch (IOException) { }
+			base.Dispose();
 		}
 
 		// The lobby of a user (own data folder, so own user id), against the test server unless told.
 		SFEditorLobby Lobby(string user, bool server = true)
 		{
-			_p = new Player(Path.Combine(_root, user), server ? _url : null);
+			_p = new Player(Path.Combine(_dir, user), server ? _url : null);
 			Run("click EditorButton", "wait 2");
 			return UnityEngine.Object.FindObjectOfType<SFEditorLobby>();
 		}
-
-		void Run(params string[] lines) { foreach (string l in lines) _p.Execute(l); }
-
-		static string Text(string name) { GameObject go = GameObject.Find(name); return go == null ? null : go.GetComponent<Text>().text; }
 
 		static bool Shown(string name) { return GameObject.Find(name) != null; }
 

@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Linq;
 using GooPlayer;
@@ -9,25 +8,16 @@ using Xunit;
 namespace Goo.Tests
 {
 	// Issue 9 jobs 1-5: the power-ups dialog, the ability wheel, crystal upgrades and the tutorials.
-	public class PowerUpsTests : IDisposable
+	public class PowerUpsTests : GameTest
 	{
-		readonly string _dir = Path.Combine(Path.GetTempPath(), "goo-power-" + Guid.NewGuid().ToString("N"));
-		Player _p;
-
-		public void Dispose() { try { Directory.Delete(_dir, true); } catch (IOException) { } }
-
-		void Run(params string[] lines) { foreach (string l in lines) _p.Execute(l); }
-
-		static string Text(string name) { return GameObject.Find(name).GetComponent<Text>().text; }
-
 		static SFAbility Ability(SFAbilityTypes type) { return SFSingleton<SFAbilityManager>.Instance.GetAbility(type); }
 
 		// The map, with the levels given completed, and the dialog open.
 		void OpenWheel(params int[] completed)
 		{
-			_p = MapTests.OpenMap(_dir);
+			OpenMap();
 			foreach (int id in completed)
-				MapTests.Complete(id);
+				Complete(id);
 			Run("click UpgradeButton", "wait 1");
 		}
 
@@ -35,7 +25,7 @@ namespace Goo.Tests
 		public void DialogDisablesLevelButtonsAndHidesChosenButtonsUntilClosed()
 		{
 			OpenWheel();
-			SFMapScreen map = MapTests.Map();
+			SFMapScreen map = Map();
 			Assert.All(map.LevelButtons, b => Assert.False(b.enabled));
 			Assert.False(map.MapUpgradeButton.gameObject.activeSelf);
 			Assert.False(map.UpgradeDialog.CrystalTransform.gameObject.activeSelf);
@@ -121,7 +111,7 @@ namespace Goo.Tests
 			Assert.Equal("", Shown());
 
 			// Tutorials off (not a first play): none shows.
-			_p = MapTests.OpenMap(Path.Combine(_dir, "off"));
+			OpenMap(Path.Combine(_dir, "off"));
 			Run("click UpgradeButton", "wait 1");
 			Assert.Equal("", Shown());
 		}

@@ -3,6 +3,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using static GooPlayer.Scenes;
 
 namespace GooPlayer
 {
@@ -13,7 +14,6 @@ namespace GooPlayer
 
 		public static void Build()
 		{
-			new GameObject("TimerManager", typeof(SFTimerManager));
 			GameObject cam = Go("WorldCamera", null, typeof(Camera), typeof(SFOpenGlRenderer));
 			cam.tag = "MainCamera";
 			cam.transform.position = new Vector3(0, 0, -20);
@@ -235,39 +235,11 @@ namespace GooPlayer
 
 		static T Dialog<T>(string name, Transform parent) where T : Component { return Ui(name, parent, 0, 0, 1280, 720).gameObject.AddComponent<T>(); }
 
-		static RectTransform Ui(string name, Transform parent, float x, float y, float w = 90, float h = 40)
-		{
-			RectTransform rt = (RectTransform)Go(name, parent, typeof(RectTransform)).transform;
-			rt.sizeDelta = new Vector2(w, h);
-			rt.localPosition = new Vector3(x, y, 0);
-			return rt;
-		}
-
 		// An overlay canvas on the 1280x720 screen.
 		static Transform Canvas(string name, Transform parent) { return Ui(name, parent, 640, 360, 1280, 720).gameObject.AddComponent<Canvas>().transform; }
 
 		// A panel keeping its touches from the level.
 		static RectTransform Panel(string name, Transform parent, float x, float y, float w, float h) { return (RectTransform)Ui(name, parent, x, y, w, h).gameObject.AddComponent<SFTouchBlocker>().transform; }
-
-		static Text Txt(string name, Transform parent, float x, float y, string text = "")
-		{
-			Text t = Ui(name, parent, x, y).gameObject.AddComponent<Text>();
-			t.text = text;
-			t.raycastTarget = false;
-			return t;
-		}
-
-		static Button Btn(string name, Transform parent, float x, float y, UnityAction action)
-		{
-			RectTransform rt = Ui(name, parent, x, y);
-			rt.gameObject.AddComponent<Image>();
-			Button b = rt.gameObject.AddComponent<Button>();
-			if (action != null)
-				b.onClick.AddListener(action);
-			else
-				Txt("Text", rt, 0, 0, name);
-			return b;
-		}
 
 		static Toggle Tgl(string name, Transform parent, float x, float y, UnityAction<bool> action, bool on = false)
 		{

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using static GooPlayer.Scenes;
 
 namespace GooPlayer
 {
@@ -9,10 +10,10 @@ namespace GooPlayer
 	{
 		public static void Build()
 		{
-			RectTransform canvas = Rect("IntroCanvas", null, Screen.width / 2f, Screen.height / 2f, Screen.width, Screen.height);
+			RectTransform canvas = Ui("IntroCanvas", null, Screen.width / 2f, Screen.height / 2f, Screen.width, Screen.height);
 			canvas.gameObject.AddComponent<Canvas>();
 			SFCutScene cut = canvas.gameObject.AddComponent<SFCutScene>();
-			RectTransform touch = Rect("IntroTouch", canvas, 0, 0, Screen.width, Screen.height);
+			RectTransform touch = Ui("IntroTouch", canvas, 0, 0, Screen.width, Screen.height);
 			touch.gameObject.AddComponent<Image>();
 			touch.gameObject.AddComponent<SFTouchNotifier>().CutScene = cut;
 			string[] pages =
@@ -23,21 +24,7 @@ namespace GooPlayer
 			};
 			cut.Pages = new GameObject[pages.Length];
 			for (int i = 0; i < pages.Length; i++)
-			{
-				Text page = Rect("IntroPage" + (i + 1), canvas, 0, 0, 900, 200).gameObject.AddComponent<Text>();
-				page.text = pages[i];
-				page.raycastTarget = false;
-				cut.Pages[i] = page.gameObject;
-			}
-		}
-
-		static RectTransform Rect(string name, Transform parent, float x, float y, float w, float h)
-		{
-			RectTransform rt = (RectTransform)new GameObject(name, typeof(RectTransform)).transform;
-			rt.SetParent(parent, false);
-			rt.sizeDelta = new Vector2(w, h);
-			rt.anchoredPosition = new Vector2(x, y);
-			return rt;
+				cut.Pages[i] = Txt("IntroPage" + (i + 1), canvas, 0, 0, pages[i]).gameObject;
 		}
 	}
 }

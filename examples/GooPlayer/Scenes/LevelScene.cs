@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
+using static GooPlayer.Scenes;
 
 namespace GooPlayer
 {
@@ -10,13 +10,12 @@ namespace GooPlayer
 	{
 		public static void Build(int index)
 		{
-			new GameObject("Timers", typeof(SFTimerManager));
 			GameObject root = UnityEngine.Object.Instantiate(BuildGameRoot());
 			root.name = "GooGame";
 			Transform level = Go("Level" + index, null, 0, 0, typeof(SFLevelInfo)).transform;
 			Box("Floor", level, 40, -0.5f, 110, 1, false);
 			SFHUD hud = BuildHud();
-			Go("LevelTitle", hud.transform, 640, 500, typeof(SFLevelTitle)).GetComponent<SFLevelTitle>().TitleText = Txt("LevelTitleText", hud.transform, 640, 500);
+			Go("LevelTitle", hud.transform, 640, 500, typeof(SFLevelTitle)).GetComponent<SFLevelTitle>().TitleText = Txt("LevelTitleText", hud.transform, 0, 140);
 			if (index == 4 && SFGooGlobals.GooPlayMode == SFGooPlayMode.Survival)
 				index = 5;
 			if (index <= 2)
@@ -80,39 +79,39 @@ namespace GooPlayer
 			SFHUD hud = canvas.GetComponent<SFHUD>();
 			Transform t = canvas.transform;
 			hud.anim = canvas.GetComponent<Animator>();
-			hud.LeftButton = Btn("LeftButton", t, 80, 80, null);
-			hud.RightButton = Btn("RightButton", t, 240, 80, null);
-			hud.SmashButton = Btn("SmashButton", t, 1040, 80, null);
-			hud.JumpButton = Btn("JumpButton", t, 1200, 80, null);
-			Btn("PauseButton", t, 1220, 660, hud.OnPauseButtonClicked);
-			hud.JumpText = Txt("JumpText", t, 640, 600, "Jump");
-			hud.CollectiblesGameObject = Ui("Collectibles", t, 100, 660, 100, 40);
-			hud.CollectibleText = Txt("CollectibleText", hud.CollectiblesGameObject.transform, 100, 660, "0");
-			hud.TimeText = Txt("TimeText", t, 300, 660);
-			hud.TimeCountDownObject = Ui("TimeCountDown", t, 640, 660, 100, 40);
-			Txt("CountDownText", hud.TimeCountDownObject.transform, 640, 660);
+			hud.LeftButton = Btn("LeftButton", t, -560, -280, null, 140, 60);
+			hud.RightButton = Btn("RightButton", t, -400, -280, null, 140, 60);
+			hud.SmashButton = Btn("SmashButton", t, 400, -280, null, 140, 60);
+			hud.JumpButton = Btn("JumpButton", t, 560, -280, null, 140, 60);
+			Btn("PauseButton", t, 580, 300, hud.OnPauseButtonClicked);
+			hud.JumpText = Txt("JumpText", t, 0, 240, "Jump");
+			hud.CollectiblesGameObject = Ui("Collectibles", t, -540, 300, 100, 40);
+			hud.CollectibleText = Txt("CollectibleText", hud.CollectiblesGameObject.transform, 0, 0, "0");
+			hud.TimeText = Txt("TimeText", t, -340, 300);
+			hud.TimeCountDownObject = Ui("TimeCountDown", t, 0, 300, 100, 40);
+			Txt("CountDownText", hud.TimeCountDownObject.transform, 0, 0);
 			hud.TimeCountDownObject.SetActive(false);
 			hud.HeartOn = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
 			hud.HeartOff = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
 			hud.Hearts = new Image[SFHUD.MaxHealthSlots];
 			for (int i = 0; i < hud.Hearts.Length; i++)
-				hud.Hearts[i] = Ui("Heart" + i, t, 500 + i * 40, 660, 32, 32, typeof(Image)).GetComponent<Image>();
+				hud.Hearts[i] = Ui("Heart" + i, t, i * 40 - 140, 300, 32, 32, typeof(Image)).GetComponent<Image>();
 			GameObject pause = Ui("PauseMenu", null, 640, 360, 600, 400, typeof(Canvas), typeof(Animator));
 			hud.PauseMenu = pause;
-			hud.LevelNameText = Txt("PauseLevelName", pause.transform, 640, 520);
-			hud.FinalCollectiblesText = Txt("PauseCollectibles", pause.transform, 640, 480);
-			hud.FinalTimeText = Txt("PauseTime", pause.transform, 640, 440);
-			hud.DeathCountText = Txt("PauseDeaths", pause.transform, 640, 400);
-			Btn("ResumeButton", pause.transform, 640, 320, hud.OnResumeButtonClicked);
-			Btn("PauseMainMenuButton", pause.transform, 640, 260, hud.OnMainMenuClicked);
-			Btn("QuitButton", pause.transform, 640, 200, hud.OnQuitButtonClicked);
+			hud.LevelNameText = Txt("PauseLevelName", pause.transform, 0, 160);
+			hud.FinalCollectiblesText = Txt("PauseCollectibles", pause.transform, 0, 120);
+			hud.FinalTimeText = Txt("PauseTime", pause.transform, 0, 80);
+			hud.DeathCountText = Txt("PauseDeaths", pause.transform, 0, 40);
+			Btn("ResumeButton", pause.transform, 0, -40, hud.OnResumeButtonClicked);
+			Btn("PauseMainMenuButton", pause.transform, 0, -100, hud.OnMainMenuClicked);
+			Btn("QuitButton", pause.transform, 0, -160, hud.OnQuitButtonClicked);
 			pause.SetActive(false);
-			hud.FinishMenu = Ui("FinishMenu", t, 640, 360, 600, 400);
+			hud.FinishMenu = Ui("FinishMenu", t, 0, 0, 600, 400);
 			hud.FinishMenu.SetActive(false);
-			hud.HealthBar = Ui("BossHealth", t, 640, 620, 400, 30, typeof(SFHealthBar)).GetComponent<SFHealthBar>();
-			hud.HealthBar.Fill = Ui("BossHealthFill", hud.HealthBar.transform, 640, 620, 400, 30, typeof(Image)).GetComponent<Image>();
+			hud.HealthBar = Ui("BossHealth", t, 0, 260, 400, 30, typeof(SFHealthBar)).GetComponent<SFHealthBar>();
+			hud.HealthBar.Fill = Ui("BossHealthFill", hud.HealthBar.transform, 0, 0, 400, 30, typeof(Image)).GetComponent<Image>();
 			hud.HealthBar.Fill.type = Image.Type.Filled;
-			Ui("Fps", t, 1200, 620, 100, 30, typeof(SFFps)).GetComponent<SFFps>().txt = Txt("FpsText", t, 1200, 620);
+			Ui("Fps", t, 560, 260, 100, 30, typeof(SFFps)).GetComponent<SFFps>().txt = Txt("FpsText", t, 560, 260);
 			hud.end_level = BuildEndGears().transform;
 			return hud;
 		}
@@ -125,18 +124,18 @@ namespace GooPlayer
 			g.Gears = new Image[3];
 			string[] names = { "GearNormal", "GearHard", "GearTime" };
 			for (int i = 0; i < 3; i++)
-				g.Gears[i] = Ui(names[i], t, 440 + i * 200, 420, 160, 160, typeof(Image)).GetComponent<Image>();
-			g.ResultText = Txt("EndResult", t, 640, 300);
-			g.RetryButton = GearButton("RetryButton", t, 440, "Retry");
-			g.NextButton = GearButton("NextButton", t, 640, "Next");
-			g.MainMenuButton = GearButton("MainMenuButton", t, 840, "Main menu");
+				g.Gears[i] = Ui(names[i], t, i * 200 - 200, 60, 160, 160, typeof(Image)).GetComponent<Image>();
+			g.ResultText = Txt("EndResult", t, 0, -60);
+			g.RetryButton = GearButton("RetryButton", t, -200, "Retry");
+			g.NextButton = GearButton("NextButton", t, 0, "Next");
+			g.MainMenuButton = GearButton("MainMenuButton", t, 200, "Main menu");
 			return EngineHost.MakePrefab(gears);
 		}
 
 		static SFTheButton GearButton(string name, Transform t, float x, string label)
 		{
-			GameObject b = Ui(name, t, x, 150, 160, 60, typeof(Image), typeof(SFTheButton));
-			Txt(name + "Label", b.transform, x, 150, label).raycastTarget = false;
+			GameObject b = Ui(name, t, x, -210, 160, 60, typeof(Image), typeof(SFTheButton));
+			Txt(name + "Label", b.transform, 0, 0, label);
 			return b.GetComponent<SFTheButton>();
 		}
 
@@ -177,9 +176,6 @@ namespace GooPlayer
 			fuse.HostAddEvent("fuse", 12, "Explode");
 			fuse.SetTrigger("fuse");
 			Box("BombVictim", level, 44, 2.5f, 1, 1, true).gameObject.AddComponent<SFEnemy>();
-			SFMover lift = Box("Lift", level, 46, 3, 2, 0.3f, false).gameObject.AddComponent<SFMover>();
-			lift.Points = new[] { new SFMoverPoint(), new SFMoverPoint { Pos = new Vector3(0, 2, 0), WaitTime = 1 } };
-			Go("Gear", level, 46, 6, typeof(spin));
 			SFValve valve = Go("Valve", level, 48, 2, typeof(SFValve)).GetComponent<SFValve>();
 			valve.ParticleSystems = new[] { Go("Steam", level, 49, 3, typeof(ParticleSystem)).GetComponent<ParticleSystem>() };
 			valve.GameObjects = new[] { Box("SteamPush", level, 49, 3, 1, 2, true).gameObject };
@@ -333,26 +329,10 @@ namespace GooPlayer
 
 		static GameObject Ui(string name, Transform parent, float x, float y, float w, float h, params Type[] types)
 		{
-			GameObject go = Go(name, parent, x, y, typeof(RectTransform));
-			((RectTransform)go.transform).sizeDelta = new Vector2(w, h);
+			GameObject go = Scenes.Ui(name, parent, x, y, w, h).gameObject;
 			foreach (Type type in types)
 				go.AddComponent(type);
 			return go;
-		}
-
-		static Text Txt(string name, Transform parent, float x, float y, string text = "")
-		{
-			Text t = Ui(name, parent, x, y, 300, 40, typeof(Text)).GetComponent<Text>();
-			t.text = text;
-			return t;
-		}
-
-		static Button Btn(string name, Transform parent, float x, float y, UnityAction onClick)
-		{
-			Button b = Ui(name, parent, x, y, 140, 60, typeof(Image), typeof(Button)).GetComponent<Button>();
-			if (onClick != null)
-				b.onClick.AddListener(onClick);
-			return b;
 		}
 	}
 }

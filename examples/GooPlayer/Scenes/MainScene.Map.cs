@@ -1,11 +1,12 @@
 using UnityEngine;
 using UnityEngine.UI;
+using static GooPlayer.Scenes;
 
 namespace GooPlayer
 {
 	// The map screen of scene "main" (issues 4 and 9): four level buttons on a scrolling map, the mode and
-	// gear templates, the walker, the power-ups dialog with the ability wheel, and the tutorials. Uses Ui
-	// from MainScene.cs; the caller links StartScreen and GooLevelLoader.
+	// gear templates, the walker, the power-ups dialog with the ability wheel, and the tutorials. The
+	// caller links StartScreen and GooLevelLoader.
 	public static partial class MainScene
 	{
 		static readonly string[] AbilityNames = { "Thick Skin", "Bouncy Jump", "Quick Crawl", "Orb Magnet", "Heavy Smash", "Sticky Grip", "Regrowth", "Slow Time" };
@@ -49,8 +50,8 @@ namespace GooPlayer
 				SFLevelButton level = b.gameObject.AddComponent<SFLevelButton>();
 				level.UniqueId = level.LevelIndex = i + 1;
 				level.LevelName = names[i];
-				level.LevelNameText = Label(b.name + "Name", b, 0, 100, names[i]);
-				level.LockIcon = Label(b.name + "Lock", b, 0, 0, "Locked").gameObject;
+				level.LevelNameText = Txt(b.name + "Name", b, 0, 100, names[i]);
+				level.LockIcon = Txt(b.name + "Lock", b, 0, 0, "Locked").gameObject;
 				map.LevelButtons[i] = level;
 				path[i] = b;
 			}
@@ -71,12 +72,12 @@ namespace GooPlayer
 			map.MissionGearTemplate = Ui("MissionGear", templates, 70, 70, 30, 30).gameObject;
 			map.MissionGearTemplate.AddComponent<Image>().type = Image.Type.Filled;
 
-			map.BackButton = MapButton("MapBackButton", root, -560, 300);
-			map.MapUpgradeButton = MapButton("UpgradeButton", root, 560, 300);
+			map.BackButton = TheButton("MapBackButton", root, -560, 300);
+			map.MapUpgradeButton = TheButton("UpgradeButton", root, 560, 300);
 			map.MapUpgradeButton.gameObject.AddComponent<Animator>();
-			map.MissionText = Label("MissionText", root, 0, -300, "");
+			map.MissionText = Txt("MissionText", root, 0, -300);
 			RectTransform crystals = Ui("MapCrystals", root, -520, -300, 160, 60);
-			map.CrystalCountText = Label("CrystalCountText", crystals, 0, 0, "");
+			map.CrystalCountText = Txt("CrystalCountText", crystals, 0, 0);
 			map.StaticObjectsCanvas = Ui("MapStaticObjects", root, 0, 0, 0, 0).gameObject.AddComponent<Canvas>();
 
 			map.UpgradeDialog = BuildPowerUpsDialog(root, ui);
@@ -99,7 +100,7 @@ namespace GooPlayer
 			d.gameObject.AddComponent<Image>();
 			SFPowerUpsDialog dialog = d.gameObject.AddComponent<SFPowerUpsDialog>();
 			SFAbilityManager manager = d.gameObject.AddComponent<SFAbilityManager>();
-			dialog.CloseButton = MapButton("PowerUpsCloseButton", d, 560, 300);
+			dialog.CloseButton = TheButton("PowerUpsCloseButton", d, 560, 300);
 
 			RectTransform w = Ui("AbilityWheel", d, 0, 0, 420, 420);
 			w.gameObject.AddComponent<Image>();
@@ -145,9 +146,9 @@ namespace GooPlayer
 				SFAbilityInfoGui info = v.gameObject.AddComponent<SFAbilityInfoGui>();
 				info.Type = type;
 				info.UpgradeColor = rep.AbilityColor;
-				info.LevelText = Label(v.name + "Level", v, 0, 70, "");
-				info.UpgradeDescriptionText = Label(v.name + "Text", v, 0, 10, "");
-				info.UpgradeButton = MapButton("Upgrade" + type, v, 0, -70);
+				info.LevelText = Txt(v.name + "Level", v, 0, 70);
+				info.UpgradeDescriptionText = Txt(v.name + "Text", v, 0, 10);
+				info.UpgradeButton = TheButton("Upgrade" + type, v, 0, -70);
 				manager.InfoViews[i] = info;
 			}
 			RectTransform centre = Ui("CenterGoo", w, 0, 0, 120, 120);
@@ -158,9 +159,9 @@ namespace GooPlayer
 			wheel.Glow2 = Glow("WheelGlow2", w);
 
 			Ui("Crystal", d, 0, -280, 80, 80).gameObject.AddComponent<Image>().gameObject.AddComponent<SFCrystal>();
-			wheel.AbilityNameText = Label("AbilityName", d, 0, 300, "");
-			wheel.AbilityDescriptionText = Label("AbilityDescription", d, 0, 260, "");
-			wheel.AbilityLevelUpCostText = Label("AbilityCrystals", d, 100, -280, "");
+			wheel.AbilityNameText = Txt("AbilityName", d, 0, 300);
+			wheel.AbilityDescriptionText = Txt("AbilityDescription", d, 0, 260);
+			wheel.AbilityLevelUpCostText = Txt("AbilityCrystals", d, 100, -280);
 			return dialog;
 		}
 
@@ -173,34 +174,18 @@ namespace GooPlayer
 			tutorial.UiCanvas = c.gameObject.AddComponent<Canvas>();
 			tutorial.UiGroup = c.gameObject.AddComponent<CanvasGroup>();
 			tutorial.UiGroup.blocksRaycasts = false;
-			Label(name + "Message", c, 0, 20, message);
+			Txt(name + "Message", c, 0, 20, message);
 			tutorial.HandAnimator = Ui(name + "Hand", c, 200, 0, 40, 40).gameObject.AddComponent<Animator>();
-			tutorial.ArrowText = Label(name + "Arrow", c, 0, -30, "Tap to continue");
+			tutorial.ArrowText = Txt(name + "Arrow", c, 0, -30, "Tap to continue");
 			tutorial.DismissOnTap = tutorial.DeactivateOnDismiss = dismissOnTap;
 			return tutorial;
 		}
 
 		static GameObject ModeTemplate(string name, Transform parent, float x, string label)
 		{
-			GameObject go = MapButton(name, parent, x, -120).gameObject;
-			Label("Label", go.transform, 0, 0, label);
+			GameObject go = TheButton(name, parent, x, -120).gameObject;
+			Txt("Label", go.transform, 0, 0, label);
 			return go;
-		}
-
-		static SFTheButton MapButton(string name, Transform parent, float x, float y)
-		{
-			GameObject go = Ui(name, parent, x, y, 80, 60).gameObject;
-			go.AddComponent<Image>();
-			go.AddComponent<Button>();
-			return go.AddComponent<SFTheButton>();
-		}
-
-		static Text Label(string name, Transform parent, float x, float y, string text)
-		{
-			Text t = Ui(name, parent, x, y, 400, 40).gameObject.AddComponent<Text>();
-			t.text = text;
-			t.raycastTarget = false;
-			return t;
 		}
 
 		static Image Glow(string name, Transform parent)

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using static GooPlayer.Scenes;
 
 namespace GooPlayer
 {
@@ -17,10 +18,10 @@ namespace GooPlayer
 			canvas.gameObject.AddComponent<Canvas>();
 
 			SFStartScreen start = Ui("StartScreen", canvas, 0, 0, Screen.width, Screen.height).gameObject.AddComponent<SFStartScreen>();
-			start.PlayButton = TheButton("PlayButton", start.transform, 120);
-			start.EditorButton = TheButton("EditorButton", start.transform, 40);
-			start.OptionsButton = TheButton("OptionsButton", start.transform, -40);
-			start.ExitButton = TheButton("ExitButton", start.transform, -120);
+			start.PlayButton = TheButton("PlayButton", start.transform, 0, 120);
+			start.EditorButton = TheButton("EditorButton", start.transform, 0, 40);
+			start.OptionsButton = TheButton("OptionsButton", start.transform, 0, -40);
+			start.ExitButton = TheButton("ExitButton", start.transform, 0, -120);
 			start.OptionsButton.GetComponent<Button>().onClick.AddListener(start.OnOptionsMenuButtonClicked);
 			start.OptionsMenu = BuildOptionsMenu(canvas);
 			start.GooLevelLoader = BuildLevelLoader();
@@ -54,7 +55,7 @@ namespace GooPlayer
 				item.anchorMin = item.anchorMax = item.pivot = new Vector2(0.5f, 1);
 				item.gameObject.AddComponent<Image>();
 				item.gameObject.AddComponent<Animator>();
-				Ui(names[i] + "Label", item, 0, 0, 400, 40).gameObject.AddComponent<Text>().text = names[i];
+				Txt(names[i] + "Label", item, 0, 0, names[i]);
 				options.Items[i] = item;
 			}
 			menu.gameObject.SetActive(false);
@@ -89,21 +90,12 @@ namespace GooPlayer
 			return loader;
 		}
 
-		static SFTheButton TheButton(string name, Transform parent, float y)
+		static SFTheButton TheButton(string name, Transform parent, float x, float y)
 		{
-			GameObject go = Ui(name, parent, 0, y, 240, 60).gameObject;
+			GameObject go = Ui(name, parent, x, y, 80, 60).gameObject;
 			go.AddComponent<Image>();
 			go.AddComponent<Button>();
 			return go.AddComponent<SFTheButton>();
-		}
-
-		static RectTransform Ui(string name, Transform parent, float x, float y, float w, float h)
-		{
-			RectTransform rt = (RectTransform)new GameObject(name, typeof(RectTransform)).transform;
-			rt.SetParent(parent, false);
-			rt.sizeDelta = new Vector2(w, h);
-			rt.anchoredPosition = new Vector2(x, y);
-			return rt;
 		}
 
 		static AudioClip Clip(string name) { return AudioClip.Create(name, 44100 * 60, 1, 44100, false); }
