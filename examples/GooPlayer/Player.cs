@@ -17,6 +17,7 @@ namespace GooPlayer
 		const int FramesAfterCommand = 5;
 		bool _quit;
 		Vector2 _pointer;
+		bool _touching;
 
 		public bool Ended { get { return _quit || EngineHost.QuitRequested; } }
 
@@ -107,11 +108,29 @@ namespace GooPlayer
 					Input.HostSetKey(held, false);
 					return true;
 				case "touch":
-					Press(new Vector2(Number(w[1]), Number(w[2])));
-					EventSystemHost.PointerDown(EventSystemHost.Raycast(_pointer), _pointer);
+					Vector2 at = new Vector2(Number(w[1]), Number(w[2]));
+					// With a finger already down, a touch puts the second finger down.
+					if (_touching)
+						Input.HostSetTouch(at, true, 1);
+					else
+					{
+						Press(at);
+						EventSystemHost.PointerDown(EventSystemHost.Raycast(_pointer), _pointer);
+					}
 					return true;
 				case "drag":
 					Vector2 from = new Vector2(Number(w[1]), Number(w[2])), to = new Vector2(Number(w[3]), Number(w[4]));
+					// With a finger already down elsewhere, the second finger drags (a two-finger gesture) and lifts.
+					if (_touching && from != _pointer)
+					{
+						for (int i = 0; i <= 10; i++)
+						{
+							Input.HostSetTouch(from + (to - from) * (i / 10f), true, 1);
+							EngineHost.Step();
+						}
+						Input.HostSetTouch(to, false, 1);
+						return true;
+					}
 					Press(from);
 					EventSystemHost.BeginDrag(EventSystemHost.Raycast(from), from);
 					for (int i = 1; i <= 10; i++)
@@ -189,13 +208,16 @@ namespace GooPlayer
 		void Press(Vector2 p)
 		{
 			_pointer = p;
+			_touching = true;
 			Input.HostSetTouch(p, true);
 			Input.HostSetMouse(p, true);
 		}
 
 		void Release()
 		{
+			_touching = false;
 			Input.HostSetTouch(_pointer, false);
+			Input.HostSetTouch(_pointer, false, 1);
 			Input.HostSetMouse(_pointer, false);
 		}
 

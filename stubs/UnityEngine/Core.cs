@@ -47,8 +47,9 @@ namespace UnityEngine
 	public static class Input
 	{
 		static readonly HashSet<KeyCode> _held = new HashSet<KeyCode>(), _last = new HashSet<KeyCode>(), _down = new HashSet<KeyCode>();
-		static bool _touchHeld, _touchWas;
-		static Vector2 _touchPos, _touchLast;
+		// Two fingers: touch phases are derived for each, in finger order.
+		static readonly bool[] _touchHeld = new bool[2], _touchWas = new bool[2];
+		static readonly Vector2[] _touchPos = new Vector2[2], _touchLast = new Vector2[2];
 		static Touch[] _touches = new Touch[0];
 
 		public static Vector3 mousePosition { get; private set; }
@@ -60,12 +61,12 @@ namespace UnityEngine
 
 		public static void HostSetKey(KeyCode key, bool held) { if (held) _held.Add(key); else _held.Remove(key); }
 		public static void HostSetMouse(Vector3 position, bool button0Held) { mousePosition = position; HostSetKey(KeyCode.Mouse0, button0Held); }
-		public static void HostSetTouch(Vector2 position, bool held) { _touchPos = position; _touchHeld = held; }
+		public static void HostSetTouch(Vector2 position, bool held, int finger = 0) { _touchPos[finger] = position; _touchHeld[finger] = held; }
 
 		internal static void Reset()
 		{
 			_held.Clear(); _last.Clear(); _down.Clear();
-			_touchHeld = _touchWas = false;
+			Array.Clear(_touchHeld); Array.Clear(_touchWas);
 			_touches = new Touch[0];
 			mousePosition = Vector3.zero;
 		}
@@ -75,17 +76,21 @@ namespace UnityEngine
 			_down.Clear();
 			_down.UnionWith(_held.Except(_last));
 			_last.Clear(); _last.UnionWith(_held);
-			if (!_touchHeld && !_touchWas) _touches = new Touch[0];
-			else
+			List<Touch> touches = new List<Touch>();
+			for (int f = 0; f < 2; f++)
 			{
-				Touch t = new Touch();
-				t.position = _touchPos;
-				t.phase = !_touchWas ? TouchPhase.Began : !_touchHeld ? TouchPhase.Ended
-					: _touchPos == _touchLast ? TouchPhase.Stationary : TouchPhase.Moved;
-				_touches = new[] { t };
+				if (_touchHeld[f] || _touchWas[f])
+				{
+					Touch t = new Touch();
+					t.position = _touchPos[f];
+					t.phase = !_touchWas[f] ? TouchPhase.Began : !_touchHeld[f] ? TouchPhase.Ended
+						: _touchPos[f] == _touchLast[f] ? TouchPhase.Stationary : TouchPhase.Moved;
+					touches.Add(t);
+				}
+				_touchWas[f] = _touchHeld[f];
+				_touchLast[f] = _touchPos[f];
 			}
-			_touchWas = _touchHeld;
-			_touchLast = _touchPos;
+			_touches = touches.ToArray();
 		}
 	}
 

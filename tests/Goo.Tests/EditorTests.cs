@@ -150,6 +150,9 @@ namespace Goo.Tests
 			Vector3 start = spinner.position;
 			Run("toggle LockY off", "touch 625 360", "wait 0.5", "drag 625 360 687 400");
 			Near(new Vector3(2, 0, 0), spinner.position - start);
+			// A second finger turns it about 76 degrees around the held one: 15-degree snapping gives 75.
+			Run("touch 687 360", "wait 0.5", "drag 737 360 697 400", "release");
+			Assert.Equal(75f, spinner.eulerAngles.z, 3);
 			Run("toggle ScaleToggle on", "touch 707 360", "wait 0.3", "drag 707 360 727 360", "toggle ScaleToggle off");
 			Assert.Equal(new Vector3(2, 2, 1), spinner.localScale);
 			Shape();
