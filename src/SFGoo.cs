@@ -22,6 +22,7 @@ public class SFGoo : MonoBehaviour {
 
 	Rigidbody2D[] _balls;
 	Vector3[] _shape;
+	Vector2[] _given;
 	Vector2 _vel;
 	float _lastGroundedTime = -100;
 	float _lastInjuredTime = -100;
@@ -53,6 +54,7 @@ public class SFGoo : MonoBehaviour {
 		_balls = balls.ToArray();
 		Vector3 center = GetAveragePos();
 		_shape = new Vector3[_balls.Length];
+		_given = new Vector2[_balls.Length];
 		for (int i = 0; i < _balls.Length; i++)
 		{
 			_shape[i] = _balls[i].transform.position - center;
@@ -129,6 +131,14 @@ public class SFGoo : MonoBehaviour {
 		{
 			return;
 		}
+		// What the physics step did to the balls since they were given their velocities (force fields, floors, walls)
+		// stays with the goo.
+		Vector2 outside = Vector2.zero;
+		for (int i = 0; i < _balls.Length; i++)
+		{
+			outside += _balls[i].velocity - _given[i];
+		}
+		_vel += outside / _balls.Length;
 		float dir = PushGoo ? 1 : 0;
 		bool jump = false;
 		bool smash = false;
@@ -169,7 +179,7 @@ public class SFGoo : MonoBehaviour {
 		for (int i = 0; i < _balls.Length; i++)
 		{
 			Vector3 pull = center + _shape[i] - _balls[i].transform.position;
-			_balls[i].velocity = _vel + (Vector2)pull * 10;
+			_balls[i].velocity = _given[i] = _vel + (Vector2)pull * 10;
 		}
 	}
 
@@ -191,7 +201,8 @@ public class SFGoo : MonoBehaviour {
 		}
 		foreach (Rigidbody2D ball in _balls)
 		{
-			Vector2 bottom = ball.transform.position - new Vector3(0, BallRadius, 0);
+			// Just below the ball, which rests on what it touches.
+			Vector2 bottom = ball.transform.position - new Vector3(0, BallRadius + 0.05f, 0);
 			foreach (Collider2D col in _solids)
 			{
 				if (col != null && col.enabled && col.OverlapPoint(bottom))

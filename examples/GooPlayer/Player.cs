@@ -21,13 +21,17 @@ namespace GooPlayer
 
 		public bool Ended { get { return _quit || EngineHost.QuitRequested; } }
 
-		public Player(string dataDir, string serverUrl = null)
+		// Starts in `scene` (by name), as Unity opens any scene; an unknown name says so and starts in main.
+		public Player(string dataDir, string serverUrl = null, string scene = "main")
 		{
 			ResetScriptStatics();
 			EngineHost.Reset(dataDir);
 			SFCyvaFenServer.ServerUrl = serverUrl;
 			Scenes.RegisterAll();
-			EngineHost.LoadScene(0);
+			int index = EngineHost.SceneIndex(scene);
+			if (index < 0)
+				Console.WriteLine("Unknown scene: " + scene);
+			EngineHost.LoadScene(Math.Max(index, 0));
 			EngineHost.Step();
 		}
 

@@ -32,7 +32,7 @@ namespace UnityEngine
 
 		public static void RegisterScene(string name, Action build) { _scenes.Add(new KeyValuePair<string, Action>(name, build)); }
 		internal static string SceneName(int index) { return index >= 0 && index < _scenes.Count ? _scenes[index].Key : null; }
-		internal static int SceneIndex(string name) { return _scenes.FindIndex(s => s.Key == name); }
+		public static int SceneIndex(string name) { return _scenes.FindIndex(s => s.Key == name); }
 
 		// Unloads the scene and builds scene `index` at once (Application.LoadLevel does this at the end of the frame).
 		public static void LoadScene(int index)

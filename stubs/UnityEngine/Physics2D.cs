@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine: 2D physics (bodies move by velocity; overlapping collider bounds give trigger and collision messages).
+// Stand-in for the Unity engine: 2D physics (bodies move by velocity, dynamic ones also by forces and gravity; overlapping or
+// touching collider bounds give trigger and collision messages; static solids push dynamic bodies out).
 using System.Collections.Generic;
 using System.Linq;
 
@@ -9,10 +10,15 @@ namespace UnityEngine
 		public float friction = 0.4f;
 	}
 
+	public static class Physics2D
+	{
+		public static Vector2 gravity = new Vector2(0, -9.81f);
+	}
+
 	public class Rigidbody2D : Component
 	{
 		public Vector2 velocity, centerOfMass;
-		public float angularVelocity, mass = 1f;
+		public float angularVelocity, mass = 1f, gravityScale = 1f;
 		public bool isKinematic, fixedAngle;
 		internal Vector2 _force;
 		// As in Unity, a force acts at the next physics step.
@@ -27,6 +33,7 @@ namespace UnityEngine
 		public Rigidbody2D attachedRigidbody { get { return GetComponentInParent<Rigidbody2D>(); } }
 		// The collider's outline in its local space (before the offset).
 		internal abstract Vector2[] Outline();
+		internal Vector2[] WorldOutline() { return Outline().Select(p => (Vector2)transform.TransformPoint(p + offset)).ToArray(); }
 		public Bounds bounds
 		{
 			get
@@ -89,18 +96,22 @@ namespace UnityEngine
 		public GameObject gameObject { get { return collider.gameObject; } }
 	}
 
-	// One physics step: move the bodies, apply area effectors, send contact messages for overlapping bounds.
+	// One physics step: move the bodies, push dynamic bodies out of static solids, apply area effectors, send contact
+	// messages for bounds that overlap or touch.
 	internal static class Physics2DHost
 	{
+		const float Touching = 1e-3f;
 		static HashSet<(Collider2D, Collider2D)> _pairs = new HashSet<(Collider2D, Collider2D)>();
 
 		internal static void Reset() { _pairs.Clear(); }
 
 		internal static void Step(float dt)
 		{
-			foreach (Rigidbody2D rb in Object.FindObjectsOfType<Rigidbody2D>().Where(r => !r.isKinematic))
+			foreach (Rigidbody2D rb in Object.FindObjectsOfType<Rigidbody2D>())
 			{
-				rb.velocity += rb._force * (dt / rb.mass);
+				// A kinematic body moves by its velocity alone; a dynamic one also takes its forces and gravity.
+				if (!rb.isKinematic)
+					rb.velocity += rb._force * (dt / rb.mass) + Physics2D.gravity * (rb.gravityScale * dt);
 				rb._force = Vector2.zero;
 				rb.transform.position += (Vector3)(rb.velocity * dt);
 				if (!rb.fixedAngle && rb.angularVelocity != 0)
@@ -115,14 +126,40 @@ namespace UnityEngine
 				{
 					if ((rbs[i] == null && rbs[j] == null) || rbs[i] == rbs[j]) continue;
 					Bounds a = bs[i], b = bs[j];
-					if (a.min.x < b.max.x && b.min.x < a.max.x && a.min.y < b.max.y && b.min.y < a.max.y)
+					if (a.min.x <= b.max.x + Touching && b.min.x <= a.max.x + Touching && a.min.y <= b.max.y + Touching && b.min.y <= a.max.y + Touching)
 						now.Add((cols[i], cols[j]));
 				}
+			foreach ((Collider2D a, Collider2D b) in now) { PushOut(a, b); PushOut(b, a); }
 			foreach ((Collider2D a, Collider2D b) in now) { Effect(a, b, dt); Effect(b, a, dt); }
 			foreach ((Collider2D a, Collider2D b) in now) Send(a, b, _pairs.Contains((a, b)) ? "Stay" : "Enter");
 			foreach ((Collider2D a, Collider2D b) in _pairs.Where(p => !now.Contains(p)))
 				if (a != null && b != null) Send(a, b, "Exit");
 			_pairs = now;
+		}
+
+		// The one resolution: a dynamic body's solid collider, taken as the circle inside its bounds, is pushed out of a static
+		// solid collider's outline and loses its velocity into it.
+		static void PushOut(Collider2D body, Collider2D solid)
+		{
+			Rigidbody2D rb = body.attachedRigidbody;
+			if (rb == null || rb.isKinematic || body.isTrigger || solid.isTrigger || solid.attachedRigidbody != null) return;
+			Bounds bb = body.bounds;
+			Vector2 c = bb.center, closest = c;
+			float r = Mathf.Min(bb.extents.x, bb.extents.y), best = float.MaxValue;
+			Vector2[] v = solid.WorldOutline();
+			for (int i = 0, j = v.Length - 1; v.Length > 1 && i < v.Length; j = i++)
+			{
+				Vector2 e = v[i] - v[j];
+				Vector2 q = v[j] + e * (e.sqrMagnitude > 0 ? Mathf.Clamp01(Vector3.Dot(c - v[j], e) / e.sqrMagnitude) : 0);
+				if ((c - q).sqrMagnitude < best) { best = (c - q).sqrMagnitude; closest = q; }
+			}
+			float dist = Mathf.Sqrt(best);
+			bool inside = solid.OverlapPoint(c);
+			if (best == float.MaxValue || dist < 1e-6f || (!inside && dist >= r)) return;
+			Vector2 n = (inside ? closest - c : c - closest) / dist;
+			rb.transform.position += (Vector3)(n * (inside ? r + dist : r - dist));
+			float into = Vector3.Dot(rb.velocity, n);
+			if (into < 0) rb.velocity -= n * into;
 		}
 
 		static void Effect(Collider2D area, Collider2D other, float dt)

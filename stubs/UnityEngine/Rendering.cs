@@ -48,7 +48,12 @@ namespace UnityEngine
 		}
 	}
 
-	public class SkinnedMeshRenderer : Renderer { }
+	public class SkinnedMeshRenderer : Renderer
+	{
+		public Transform[] bones = new Transform[0];
+		// The skinned mesh follows its bones: its bounds enclose them.
+		internal override Bounds WorldBounds() => bones.Length > 0 ? Bounds.Enclosing(Array.ConvertAll(bones, b => b.position)) : base.WorldBounds();
+	}
 
 	public class SpriteRenderer : Renderer
 	{

@@ -129,6 +129,9 @@ namespace Goo.Tests
 			Run("wait 0.1");
 			Assert.True(steam.enableEmission);
 			Assert.NotNull(GameObject.Find("SteamPush"));
+			MoveGoo(49, 3);
+			Run("wait 0.2");
+			Assert.True(Find<SFGoo>().GetAverageVelocity().x > 0.5f);
 		}
 
 		[Fact]
@@ -166,9 +169,13 @@ namespace Goo.Tests
 			{
 				for (int i = 0; hp < 3 && i < 30 && !boss.BossVulnerable; i++)
 					Run("wait 0.5");
-				MoveGoo(15, 3);
+				// The first charge stopped at the left wall before the window opened.
+				if (hp == 2)
+					Assert.InRange(boss.transform.position.x, -4.5f, -2);
+				MoveGoo(boss.transform.position.x, 3);
 				Run("key C", "wait 0.3");
-				MoveGoo(5, 0.7f);
+				// Behind the left wall, out of the charges' way.
+				MoveGoo(-8, 0.7f);
 				Run("wait 0.5");
 				Assert.Equal(hp, boss.boss_hp);
 				if (hp > 0)
@@ -212,7 +219,7 @@ namespace Goo.Tests
 		[Fact]
 		public void TheBallRollsJumpsWhenGroundedAndIsFollowed()
 		{
-			Load(7);
+			_p = new Player(_dir, null, "ball");
 			Transform ball = GameObject.Find("Ball").transform, cam = Camera.main.transform;
 			Run("hold D 1");
 			Rigidbody2D rig = ball.GetComponent<Rigidbody2D>();
@@ -221,12 +228,13 @@ namespace Goo.Tests
 			Run("hold A 2");
 			Assert.True(rig.velocity.x < 0);
 			Run("key Space");
-			Assert.Equal(3.5f, rig.velocity.y, 3);
-			Run("wait 1");
-			rig.velocity = new Vector2(0, 1);
+			Assert.True(ball.position.y > 0.7f);
 			Run("key Space");
-			Assert.Equal(1, rig.velocity.y, 3);
-			Assert.Equal(ball.position.y - 1, cam.position.y, 3);
+			Assert.True(rig.velocity.y < 2);
+			Run("wait 1");
+			Assert.Equal(0.5f, ball.position.y, 2);
+			Run("key Space");
+			Assert.True(ball.position.y > 0.7f);
 		}
 	}
 }

@@ -41,7 +41,8 @@ namespace GooPlayer
 				Boss2(level);
 		}
 
-		// The goo (balls on layer 8 with tentacles, glow) and the following camera; a prefab, out of the scene.
+		// The goo (balls on layer 8 with tentacles, glow) and the following camera; a prefab, out of the scene. The balls take
+		// the goo's own gravity (SFGoo.Gravity), not the engine's.
 		public static GameObject BuildGameRoot()
 		{
 			GameObject root = new GameObject("GooGame");
@@ -49,16 +50,21 @@ namespace GooPlayer
 			GameObject goo = Go("Goo", root.transform, 0, 0, typeof(SFGoo), typeof(SkinnedMeshRenderer));
 			for (int i = 0; i < 4; i++)
 			{
-				GameObject ball = Go("Ball" + i, goo.transform, i % 2 - 0.5f, i < 2 ? 0.45f : 0.95f, typeof(Rigidbody2D), typeof(CircleCollider2D));
+				GameObject ball = Go("Ball" + i, goo.transform, i % 2 - 0.5f, i < 2 ? 0.5f : 1f, typeof(Rigidbody2D), typeof(CircleCollider2D));
 				ball.layer = 8;
+				ball.GetComponent<Rigidbody2D>().gravityScale = 0;
 				if (i >= 2)
 					continue;
-				GameObject leg = Go("Tentacle" + i, ball.transform, i - 0.5f, 0.1f, typeof(Rigidbody2D), typeof(BoxCollider2D), typeof(ParticleSystem), typeof(SFTentacle));
+				GameObject leg = Go("Tentacle" + i, ball.transform, i - 0.5f, 0.1f, typeof(Rigidbody2D), typeof(BoxCollider2D), typeof(ParticleSystem), typeof(MeshRenderer), typeof(SFTentacle));
 				leg.layer = 15;
 				leg.GetComponent<Rigidbody2D>().isKinematic = true;
 				leg.GetComponent<BoxCollider2D>().size = new Vector2(0.2f, 0.2f);
-				leg.GetComponent<SFTentacle>().parts = leg.GetComponent<ParticleSystem>();
+				SFTentacle tentacle = leg.GetComponent<SFTentacle>();
+				tentacle.parts = leg.GetComponent<ParticleSystem>();
+				tentacle.LegMaterial1 = new Material((Shader)null) { name = "LegMaterial1" };
+				tentacle.LegMaterial2 = new Material((Shader)null) { name = "LegMaterial2" };
 			}
+			goo.GetComponent<SkinnedMeshRenderer>().bones = Array.ConvertAll(goo.GetComponentsInChildren<CircleCollider2D>(true), c => c.transform);
 			SFBlobGlow glow = Go("Glow", root.transform, 0, 0.7f, typeof(SFBlobGlow)).GetComponent<SFBlobGlow>();
 			glow.CenterObject = goo.transform.GetChild(0);
 			glow.GooTransform = goo.transform;
@@ -183,14 +189,16 @@ namespace GooPlayer
 			valve.GameObjects[0].SetActive(false);
 			SFSpinner spinner = Box("Spinner", level, 51, 4, 3, 0.3f, false).gameObject.AddComponent<SFSpinner>();
 			spinner.rig = spinner.gameObject.AddComponent<Rigidbody2D>();
+			spinner.rig.gravityScale = 0;
 			SFMedussa medusa = Trigger<SFMedussa>("Medusa", level, 53, 5, 1, 1);
 			medusa.gameObject.AddComponent<SFTrap>();
 			medusa.rig = medusa.gameObject.AddComponent<Rigidbody2D>();
+			medusa.rig.gravityScale = 0;
 			medusa.range = 2;
 			Trigger<SFTrap>("KillerSpikes", level, 56, 0.25f, 0.6f, 0.5f).InjureGoo = false;
 			SFTorpedo torpedo = Trigger<SFTorpedo>("Torpedo", level, -20, 1.3f, 1, 0.4f);
 			torpedo.StartVelocity = new Vector2(10, 0);
-			torpedo.gameObject.AddComponent<Rigidbody2D>();
+			torpedo.gameObject.AddComponent<Rigidbody2D>().gravityScale = 0;
 			torpedo.ExplosionPrefab = Prefab(Trigger<SFTrap>("TorpedoBlast", null, 0, 0, 2, 2).gameObject);
 			Trigger<SFLevelEnd>("LevelEnd", level, 62, 2, 1, 4);
 			SFUVScroller conveyor = Go("Conveyor", level, 60, 0, typeof(SFUVScroller)).GetComponent<SFUVScroller>();
@@ -211,7 +219,8 @@ namespace GooPlayer
 			return beam.gameObject;
 		}
 
-		// Level 4: boss 1 between two walls; its clips' events come from the animator, as the clips would send them.
+		// Level 4: boss 1 between two walls, charging from one to the other; its clips' events come from the animator, as the
+		// clips would send them.
 		static void Boss1(Transform level)
 		{
 			Box("LeftWall", level, -5, 3, 1, 6, false);
@@ -221,7 +230,8 @@ namespace GooPlayer
 			SFBoss1 b = boss.GetComponent<SFBoss1>();
 			b.anim = boss.GetComponent<Animator>();
 			b.rig = boss.GetComponent<Rigidbody2D>();
-			b.rig.isKinematic = true;
+			b.rig.gravityScale = 0;
+			b.rig.fixedAngle = true;
 			b.gfx = Go("BossGfx", boss.transform, 15, 0.8f, null).transform;
 			b.side_colliders = new Collider2D[] { Box("BossLeftSide", boss.transform, 14, 0.8f, 0.2f, 1, false), Box("BossRightSide", boss.transform, 16, 0.8f, 0.2f, 1, false) };
 			b.side_colliders[1].enabled = false;
@@ -234,11 +244,11 @@ namespace GooPlayer
 			a.HostAddEvent("intro", 1.5f, "Started");
 			a.HostAddEvent("attack", 1, "Move");
 			a.HostAddEvent("attack", 1, "ChangeMusicTheme", AudioClip.Create("Boss1Theme2", 1000, 1, 1000, false));
-			a.HostAddEvent("attack", 2, "SetExhaust", 1);
-			a.HostAddEvent("attack", 2, "SetVulnerable", 1);
-			a.HostAddEvent("attack", 6, "SetVulnerable", 0);
-			a.HostAddEvent("attack", 6, "SetExhaust", 0);
-			a.HostAddEvent("attack", 6.5f, "Flip");
+			a.HostAddEvent("hit_wall", 0.5f, "SetExhaust", 1);
+			a.HostAddEvent("hit_wall", 0.5f, "SetVulnerable", 1);
+			a.HostAddEvent("hit_wall", 4.5f, "SetVulnerable", 0);
+			a.HostAddEvent("hit_wall", 4.5f, "SetExhaust", 0);
+			a.HostAddEvent("hit_wall", 5, "Flip");
 			a.SetTrigger("intro");
 			SFSpring spring = Trigger<SFSpring>("Spring", level, 10, 0.25f, 1, 0.5f);
 			spring.anim = spring.gameObject.AddComponent<Animator>();
