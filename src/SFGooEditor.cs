@@ -1387,7 +1387,7 @@ public class SFGooEditor : MonoBehaviour
             SFMover mover = obj.GetComponent<SFMover>();
             int len = mover == null ? 0 : mover.Points.Length;
             writer.Write(len);
-            if (mover != null)
+            if (len > 0)
             {
                 foreach (SFMoverPoint pt in mover.Points)
                 {

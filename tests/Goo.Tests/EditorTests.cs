@@ -50,6 +50,8 @@ namespace Goo.Tests
 			Shape();
 			SFSpline shape = Find<SFSpline>();
 			shape.Points[3].Styles[1] = true;
+			// A mover never animated, before other objects.
+			Drop("Mechanics", 3, 200, 600);
 			Transform spinner = Drop("Hazards", 1, 400, 200);
 			spinner.GetComponent<spin>().speed = 7;
 			spinner.GetComponent<SFEditorObject>().AddComponent("physics");
@@ -64,7 +66,7 @@ namespace Goo.Tests
 			Vector3 spinnerPos = spinner.position;
 			Run("click SaveButton", "click LobbyButton", "wait 1", "click EditButton", "wait 1.5");
 
-			Assert.Equal(new[] { "ButtonTrigger", "GooStart", "MoverPlatform", "Shape", "Spinner" }, Scene().Select(g => g.name).OrderBy(n => n));
+			Assert.Equal(new[] { "ButtonTrigger", "GooStart", "MoverPlatform", "MoverPlatform", "Shape", "Spinner" }, Scene().Select(g => g.name).OrderBy(n => n));
 			shape = Find<SFSpline>();
 			Assert.True(shape.Points[3].Styles[1] && !shape.Points[2].Styles[1] && shape.GetComponent<PolygonCollider2D>().points.Length == 40);
 			spinner = Find<spin>().transform;
