@@ -9,7 +9,11 @@ public class SFCollectible : MonoBehaviour {
 
 	void Awake()
 	{
-		SFGooGlobals.Collectibles.Add(this);
+		// The prefab panel's orb is not one of the level's.
+		if (GetComponentInParent<SFPrefabCategory>() == null)
+		{
+			SFGooGlobals.Collectibles.Add(this);
+		}
 	}
 
 	void OnDestroy()

@@ -241,7 +241,7 @@ namespace Goo.Tests
 			Drop("Basics", 2, 620, 360);
 			Run("click PlayTestButton", "wait 1.5");
 			Assert.True(File.Exists(Path.Combine(_dir, "play.goo")));
-			Assert.NotNull(GameObject.Find("EndLevelDialog"));
+			Assert.Equal("0/0", Text("EndLevelOrbs"));
 			Run("click EndRetryButton", "wait 1.5");
 			Assert.NotNull(Find<SFGoo>());
 			Run("click EndExitButton", "wait 1", "touch 796 360", "wait 0.6", "release", "click PlayFromHereButton", "click PlayTestButton", "wait 1");
