@@ -14,6 +14,7 @@ public class SFFingerPainter : MonoBehaviour
 	public Material FillMaterial;
 
 	bool[,] _cells;
+	Vector3? _last;
 
 	void Awake()
 	{
@@ -24,9 +25,22 @@ public class SFFingerPainter : MonoBehaviour
 	{
 		if (Input.touchCount != 1 || SFTouchBlocker.IsTouchBlocked())
 		{
+			_last = null;
 			return;
 		}
-		Vector3 local = transform.InverseTransformPoint(SFGooEditor.ScreenToWorld(Input.touches[0].position));
+		Vector3 to = transform.InverseTransformPoint(SFGooEditor.ScreenToWorld(Input.touches[0].position));
+		// A stroke paints along the way from the finger's last position, so a fast one leaves no gaps.
+		Vector3 from = Input.touches[0].phase == TouchPhase.Began ? to : _last ?? to;
+		_last = to;
+		int steps = (int)((to - from).magnitude / CellSize) + 1;
+		for (int i = 0; i <= steps; i++)
+		{
+			Paint(Vector3.Lerp(from, to, (float)i / steps));
+		}
+	}
+
+	void Paint(Vector3 local)
+	{
 		int r = (int)(BrushRadius / CellSize) + 1;
 		int cx = Mathf.FloorToInt(local.x / CellSize) + GridSize / 2;
 		int cy = Mathf.FloorToInt(local.y / CellSize) + GridSize / 2;

@@ -204,9 +204,11 @@ namespace Goo.Tests
 			Assert.Equal(3 * (shape.RenderPoints.Count - 2), shape.GetComponent<MeshFilter>().sharedMesh.triangles.Length);
 			Assert.Equal(shape.RenderPoints.Count, shape.GetComponent<PolygonCollider2D>().points.Length);
 			float height = shape.GetComponent<MeshRenderer>().bounds.size.y;
-			Run("click Prop_Edit_Shape", "drag 600 300 700 300", "click AcceptShape", "wait 0.2");
+			Run("click Prop_Edit_Shape", "drag 350 300 950 300", "click AcceptShape", "wait 0.2");
 			Assert.Same(shape, Find<SFSpline>());
 			Assert.True(shape.GetComponent<MeshRenderer>().bounds.size.y > height + 0.5f);
+			// The fast stroke (60 pixels a frame) paints its whole way.
+			Assert.True(shape.GetComponent<MeshRenderer>().bounds.size.x > 15);
 			Vector3 before = shape.RenderPoints[0].Pos;
 			Run("click Prop_Smooth", "click MaterialButton", "click Material1");
 			Assert.NotEqual(before, shape.RenderPoints[0].Pos);
