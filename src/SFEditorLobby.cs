@@ -380,7 +380,11 @@ public class SFEditorLobby : MonoBehaviour
 		byte[] remainingDataBuf = reader.ReadBytes(remainingLength);
 		file.Seek(0, SeekOrigin.Begin);
 		BinaryWriter writer = new BinaryWriter(file);
+		// The file keeps its revision too: a local copy's revision moves only with its data.
+		int revision = levelInfo.Revision;
+		levelInfo.Revision = dummy.Revision;
 		levelInfo.Serialize(writer, version);
+		levelInfo.Revision = revision;
 		writer.Write(remainingDataBuf);
 		file.Close();
 	}

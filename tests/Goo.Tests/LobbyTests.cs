@@ -200,6 +200,15 @@ namespace Goo.Tests
 			Run("click RemoteLevelsButton", "click Level_Shared", "click DownloadButton", "click OkButton", "click DownloadedLevelsButton");
 			Assert.Equal(new[] { "Shared" }, Names(lobby));
 			Assert.True(Shown("RateButton") && !Shown("PropsButton") && !Shown("DownloadButton"));
+			// The author saves and uploads it again: Download stays for the new revision until it is fetched.
+			Lobby("alice");
+			Run("click Level_Shared", "click EditButton", "wait 1", "click SaveButton", "click LobbyButton", "wait 1");
+			_server.Command("approve " + Upload());
+			lobby = Lobby("bob");
+			Run("click RemoteLevelsButton", "click Level_Shared");
+			Assert.True(Shown("DownloadButton"));
+			Run("click DownloadButton", "click OkButton");
+			Assert.False(Shown("DownloadButton"));
 			Run("click LocalLevelsButton");
 			Assert.Equal(new[] { "Own" }, Names(lobby));
 			Run("click RemoteLevelsButton", "click ChangeNameButton", "type UserNameField Bobby", "click UserNameOk");
