@@ -63,6 +63,8 @@ public class SFGoo : MonoBehaviour {
 
 	void Start()
 	{
+		// The level's clock starts with the level; the loader starts it again once its screen is gone.
+		SFGooGlobals.LevelStartTime = Time.time;
 		// A checkpoint of this level moves the goo there; otherwise it starts where it was placed.
 		if (SFCheckPoint.GetLastCheckPointLevelId() == Application.loadedLevel)
 		{

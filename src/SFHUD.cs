@@ -353,6 +353,8 @@ public class SFHUD : MonoBehaviour {
 			}
 			Level level = SoomlaLevelUp.GetLevel(SFGooGlobals.IdLevel + SFGooGlobals.LevelIndex);
 			level.End(true);
+			// Completing the level's last open mission wins its crystal; the map glows once for it.
+			SFGooGlobals.GainedCrystal |= !alreadyCompleted && currentLevel.Missions.TrueForAll(m => m.IsCompleted());
 		}
 
 		gameObject.SetActive(false);

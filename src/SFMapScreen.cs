@@ -446,6 +446,7 @@ public class SFMapScreen : MonoBehaviour
         }
 
         SFGooGlobals.CurrentLevelName = _selectedLevelButton.LevelNameText.text;
+        SFGooGlobals.DeathCount = 0;
 
         SFCameraPoint.gzoom = 0;
 

@@ -128,6 +128,9 @@ namespace Goo.Tests
 			Assert.Equal(Find<SFHUD>().HeartOn, Find<SFHUD>().Hearts[2].sprite);
 			Run("click PauseButton", "wait 1");
 			Assert.Equal("1", Text("PauseDeaths"));
+			Complete(1);
+			Run("click PauseMainMenuButton", "wait 4", "click Level2", "wait 1", "click Level2NormalMode", "wait 4", "click PauseButton", "wait 1");
+			Assert.Equal("0", Text("PauseDeaths"));
 			Run("click QuitButton");
 			Assert.True(_p.Ended);
 		}
@@ -184,7 +187,7 @@ namespace Goo.Tests
 			Complete(1);
 			Complete(2, time: 100000);
 			OpenMap();
-			Run("click Level2", "wait 1", "click Level2TimeTrialMode", "wait 3");
+			Run("click Level2", "wait 12", "click Level2TimeTrialMode", "wait 3");
 			Assert.Equal("2", Application.loadedLevelName);
 		}
 
@@ -207,6 +210,8 @@ namespace Goo.Tests
 			Run("wait 12");
 			Assert.NotNull(Find<SFEndlevelgears>());
 			Assert.False(SoomlaLevelUp.GetMission("TimeTrialMission2").IsCompleted());
+			Run("click RetryButton", "wait 3");
+			Assert.Null(Find<SFEndlevelgears>());
 		}
 
 		[Fact]

@@ -53,6 +53,7 @@ namespace Goo.Tests
 			Run("click Level1", "wait 1", "click Level1NormalMode", "wait 0.5", "click IntroTouch", "click IntroTouch", "click IntroTouch",
 				"wait 3", "hold D 25", "wait 8", "click NextButton", "wait 1.5");
 			Assert.True(Map().LevelButtons[1].IsLocked());
+			Assert.True(Map().MapUpgradeButton.GetComponent<Animator>().GetBool("Glow"));
 			Run("wait 3");
 			Assert.False(Map().LevelButtons[1].IsLocked());
 			Assert.NotNull(GameObject.Find("Level2NormalMode"));
