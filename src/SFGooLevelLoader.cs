@@ -102,7 +102,7 @@ public class SFGooLevelLoader : MonoBehaviour
 	
 	void OnLevelProgress(float progress)
 	{
-		
+		FillImage.fillAmount = progress;
 	}
 	
 	void OnLevelLoaded()

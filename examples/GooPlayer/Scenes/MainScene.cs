@@ -58,6 +58,7 @@ namespace GooPlayer
 				Txt(names[i] + "Label", item, 0, 0, names[i]);
 				options.Items[i] = item;
 			}
+			Btn("OptionsCloseButton", menu, 260, 170, () => menu.gameObject.SetActive(false), 60, 40);
 			menu.gameObject.SetActive(false);
 			return menu.gameObject;
 		}
