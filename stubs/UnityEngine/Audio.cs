@@ -94,7 +94,8 @@ namespace UnityEngine
 		public float speed = 1;
 
 		// Host: when the parameter changes (a trigger: every time), after delay seconds of unscaled time
-		// (over speed) the GameObject gets SendMessage(message, argument). "Name=value" fires only for that value.
+		// (over speed) the GameObject gets SendMessage(message, argument). "Name=value" fires only for that value, and
+		// not once the parameter has left it (leaving a state ends its clip's events).
 		public void HostAddEvent(string parameter, float delay, string message, object argument = null)
 		{
 			string[] p = parameter.Split('=');
@@ -107,6 +108,7 @@ namespace UnityEngine
 			_parameters[name] = value;
 			if (!changed && !always)
 				return;
+			_pending.RemoveAll(p => p.Event.Parameter == name && p.Event.Value != null);
 			foreach (HostEvent e in _events)
 				if (e.Parameter == name && (e.Value == null || string.Equals(e.Value, value.ToString(), System.StringComparison.OrdinalIgnoreCase)))
 					_pending.Add((e, e.Delay));

@@ -211,7 +211,9 @@ namespace Goo.Tests
 					Assert.Equal((5 - hit) / 5f, bar.Fill.fillAmount, 3);
 			}
 			Assert.Null(GameObject.Find("BossHealth"));
+			SFBoss2Bullet[] flying = Object.FindObjectsOfType<SFBoss2Bullet>();
 			Run("wait 7");
+			Assert.Empty(Object.FindObjectsOfType<SFBoss2Bullet>().Except(flying));
 			Assert.NotNull(Find<SFEndlevelgears>());
 			Assert.Equal(1, Time.timeScale);
 		}

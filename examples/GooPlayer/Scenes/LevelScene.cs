@@ -290,6 +290,7 @@ namespace GooPlayer
 			a.HostAddEvent("Cycle=2", 0, "LevelPhase", 1);
 			a.HostAddEvent("OnDeath", 0, "TimeScale", 0.3f);
 			a.HostAddEvent("OnDeath", 2, "TimeScale", 1f);
+			a.HostAddEvent("OnDeath", 0, "Phase", 3);
 			a.SetInteger("Phase", 1);
 		}
 
