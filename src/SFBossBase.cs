@@ -22,8 +22,9 @@ public class SFBossBase : MonoBehaviour {
 		_dying = true;
 		SFEventDelegator.Broadcast(SFEventType.BossHealthRemove);
 		SFTimerManager.GetInstance().AddTimer(cutSceneDelay, () => {
+			// Nothing once this boss is gone: a reloaded level has its own.
 			SFHUD hud = FindObjectOfType<SFHUD>();
-			if (hud != null)
+			if (hud != null && this != null)
 			{
 				// The end buttons bring back normal time after a slow-motion death.
 				hud.ShowFinishMenu(false, () => Time.timeScale = 1);

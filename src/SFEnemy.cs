@@ -68,6 +68,8 @@ public class SFEnemy : MonoBehaviour {
 			{
 				BossVulnerable = false;
 				boss_hp--;
+				// The last hit ends the boss at once, so a touch later in the frame cannot kill it like an enemy.
+				dead = boss_hp == 0;
 			}
 			return;
 		}

@@ -256,13 +256,13 @@ public class SFGoo : MonoBehaviour {
 
 	public void Die(bool dismember)
 	{
-		if (_dead)
+		// Once the HUD has finished the level (it takes the input away), the goo no longer dies or restarts.
+		if (_dead || !HasInput)
 		{
 			return;
 		}
 		_dead = true;
 		Flawless = false;
-		HasInput = false;
 		_vel = Vector2.zero;
 		SFGooGlobals.DeathCount++;
 		SFGooGlobals.LastDeathTime = Time.time;
@@ -300,7 +300,7 @@ public class SFGoo : MonoBehaviour {
 			editor.PlayGame(editor.FromLobby);
 			return;
 		}
-		if (this == null)
+		if (this == null || !HasInput)
 		{
 			return;
 		}
