@@ -1518,7 +1518,7 @@ public class SFGooEditor : MonoBehaviour
 
         GameObject sceneObject = null;
 
-        // Objects that change state during play (enemies, water, level end, checkpoints) are never
+        // Objects that change state during play (enemies, water, level end, checkpoints, orbs) are never
         // reused. They are destroyed and instantiated fresh so a stop restores their initial
         // state.
         if (reuseIndex != -1)
@@ -1531,7 +1531,8 @@ public class SFGooEditor : MonoBehaviour
             else if (sceneObject.GetComponent<SFEnemy>() != null ||
                      sceneObject.GetComponentInChildren<SFWater>() != null ||
                      sceneObject.GetComponent<SFLevelEnd>() != null ||
-                     sceneObject.GetComponent<SFCheckPoint>() != null)
+                     sceneObject.GetComponent<SFCheckPoint>() != null ||
+                     sceneObject.GetComponent<SFCollectible>() != null)
             {
                 reuseIndex = -1;
             }

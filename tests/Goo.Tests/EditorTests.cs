@@ -240,12 +240,14 @@ namespace Goo.Tests
 		public void PlayTestRunsFromTheStartAndStopRestores()
 		{
 			Editor();
-			Drop("Basics", 2, 620, 360);
+			Drop("Basics", 1, 620, 360);
+			Drop("Basics", 2, 600, 360);
 			Run("click PlayTestButton", "wait 1.5");
 			Assert.True(File.Exists(Path.Combine(_dir, "play.goo")));
-			Assert.Equal("0/0", Text("EndLevelOrbs"));
+			Assert.Equal("1/1", Text("EndLevelOrbs"));
+			// A retry brings the collected orb back.
 			Run("click EndRetryButton", "wait 1.5");
-			Assert.NotNull(Find<SFGoo>());
+			Assert.Equal("1/1", Text("EndLevelOrbs"));
 			Run("click EndExitButton", "wait 1", "touch 796 360", "wait 0.6", "release", "click PlayFromHereButton", "click PlayTestButton", "wait 1");
 			Assert.Equal(5, Find<SFGoo>().GetAveragePos().x, 0);
 			Assert.False(Find<SFGooStart>().GetComponent<SpriteRenderer>().enabled);
@@ -253,7 +255,7 @@ namespace Goo.Tests
 			Assert.Null(Find<SFGoo>());
 			Assert.True(Find<SFGooStart>().GetComponent<SpriteRenderer>().enabled);
 			Assert.NotEmpty(_ed.EditorLevelInfo.ThumbnailData);
-			Assert.Equal(2, Scene().Length);
+			Assert.Equal(3, Scene().Length);
 		}
 
 		[Fact]
