@@ -220,6 +220,11 @@ public class SFGoo : MonoBehaviour {
 	{
 		_vel = new Vector2(_vel.x + velocity.x, velocity.y);
 		_lastGroundedTime = -100;
+		// The bounce sets the speed: what the physics step did to the balls before it is not added on top.
+		for (int i = 0; i < _balls.Length; i++)
+		{
+			_given[i] = _balls[i].velocity;
+		}
 	}
 
 	public bool IsInvincible()

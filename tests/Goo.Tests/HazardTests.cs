@@ -26,6 +26,18 @@ namespace Goo.Tests
 			return goo;
 		}
 
+		// The highest the goo gets in the next second.
+		float Peak()
+		{
+			float peak = float.MinValue;
+			for (int i = 0; i < 10; i++)
+			{
+				Run("wait 0.1");
+				peak = Mathf.Max(peak, Find<SFGoo>().GetAveragePos().y);
+			}
+			return peak;
+		}
+
 		static int Hearts() { SFHUD hud = Find<SFHUD>(); return hud.Hearts.Count(h => h.gameObject.activeSelf && h.sprite == hud.HeartOn); }
 
 		[Fact]
@@ -143,7 +155,9 @@ namespace Goo.Tests
 			Run("key C", "wait 0.3");
 			Assert.True(crawler.dead);
 			Assert.Equal(3, Hearts());
-			Run("wait 4");
+			// The smash bounces the goo a jump's height: the step's push out of the crawler is not added on top.
+			Assert.InRange(Peak(), 3, 5.5f);
+			Run("wait 3");
 			Assert.Null(GameObject.Find("Crawler"));
 
 			Assert.True(statue.GetComponent<SFStaticEnemy>().Attacking);
