@@ -13,6 +13,9 @@ namespace UnityEngine
 	public static class Physics2D
 	{
 		public static Vector2 gravity = new Vector2(0, -9.81f);
+		// Unity's layer collision matrix, a project setting: two layers set apart give each other no contacts.
+		internal static readonly bool[,] _ignoredLayers = new bool[32, 32];
+		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true) { _ignoredLayers[layer1, layer2] = _ignoredLayers[layer2, layer1] = ignore; }
 	}
 
 	public class Rigidbody2D : Component
@@ -124,7 +127,7 @@ namespace UnityEngine
 			for (int i = 0; i < cols.Length; i++)
 				for (int j = i + 1; j < cols.Length; j++)
 				{
-					if ((rbs[i] == null && rbs[j] == null) || rbs[i] == rbs[j]) continue;
+					if ((rbs[i] == null && rbs[j] == null) || rbs[i] == rbs[j] || Physics2D._ignoredLayers[cols[i].gameObject.layer, cols[j].gameObject.layer]) continue;
 					Bounds a = bs[i], b = bs[j];
 					if (a.min.x <= b.max.x + Touching && b.min.x <= a.max.x + Touching && a.min.y <= b.max.y + Touching && b.min.y <= a.max.y + Touching)
 						now.Add((cols[i], cols[j]));

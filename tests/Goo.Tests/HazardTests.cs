@@ -204,6 +204,18 @@ namespace Goo.Tests
 		}
 
 		[Fact]
+		public void Boss1ChargesThroughTheGoosLegsIntoTheWall()
+		{
+			Load(4);
+			MoveGoo(0.5f, 0.7f);
+			Transform boss = Find<SFBoss1>().transform;
+			// The charge hits (and shakes the camera) only at the left wall.
+			for (int i = 0; i < 300 && SFCamera.shake == 0; i++)
+				Run("wait 0.1");
+			Assert.InRange(boss.position.x, -4.5f, -2);
+		}
+
+		[Fact]
 		public void Boss2CountsHeadHitsEveryTwoSecondsAndFinishes()
 		{
 			Load(4, SFGooPlayMode.Survival);

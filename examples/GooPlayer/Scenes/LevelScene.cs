@@ -235,6 +235,9 @@ namespace GooPlayer
 			b.gfx = Go("BossGfx", boss.transform, 15, 0.8f, null).transform;
 			b.side_colliders = new Collider2D[] { Box("BossLeftSide", boss.transform, 14, 0.8f, 0.2f, 1, false), Box("BossRightSide", boss.transform, 16, 0.8f, 0.2f, 1, false) };
 			b.side_colliders[1].enabled = false;
+			// Boss 1's parts on layer 9, which the project's collision matrix keeps apart from the goo's legs.
+			foreach (Collider2D c in boss.GetComponentsInChildren<Collider2D>())
+				c.gameObject.layer = 9;
 			b.enemy_parts = Prefab(new GameObject("BossParts", typeof(ParticleSystem))).transform;
 			SFEnemy enemy = boss.GetComponent<SFEnemy>();
 			enemy.boss_hp = 3;

@@ -9,6 +9,8 @@ namespace GooPlayer
 	{
 		public static void RegisterAll()
 		{
+			// The project's layer collision matrix: the goo's legs (15) pass through boss 1 (9).
+			Physics2D.IgnoreLayerCollision(15, 9);
 			EngineHost.RegisterScene("main", MainScene.Build);
 			for (int i = 1; i <= 4; i++)
 			{
