@@ -224,8 +224,10 @@ public class SFAbilitiesWheelContainer : MonoBehaviour, IPointerDownHandler, IPo
 				targetWheelZRot = 360;
 			}
 			_targetRotation = Quaternion.Euler(new Vector3(transform.rotation.x, transform.rotation.y, (float)(targetWheelZRot)));
+			_centerTargetRotation = Quaternion.Euler(new Vector3(transform.rotation.x, transform.rotation.y, (float)(-targetWheelZRot)));
 			_abilityClicked = -1;
 		} else {
+			_abilityClicked = -1;
 			// Rounds to the nearest 45 degrees; 100 has remainder 10 so it goes down to 90, 115
 			// has 25 so it goes up to 135.
 			float diff = Mathf.Abs(originalWheelZRot) % 45;

@@ -46,7 +46,11 @@ namespace Goo.Tests
 			Assert.Equal("Takes 3 hits before it bursts", Text("AbilityDescription"));
 			Run("click AbilityOrbMagnet", "wait 2.5");
 			Assert.Equal(225f, wheel.eulerAngles.z, 1);
+			Assert.Equal(135f, GameObject.Find("CenterGoo").transform.eulerAngles.z, 1);
 			Assert.StartsWith("Orb Magnet", Text("AbilityName"));
+			// A spin that starts on an ability, then a tap on the wheel between abilities: the wheel stays.
+			Run("drag 640 520 480 360", "wait 1.5", "touch 732 398", "release", "wait 1.5");
+			Assert.Equal(315f, wheel.eulerAngles.z, 1);
 		}
 
 		[Fact]

@@ -151,7 +151,7 @@ namespace GooPlayer
 				info.UpgradeButton = TheButton("Upgrade" + type, v, 0, -70);
 				manager.InfoViews[i] = info;
 			}
-			RectTransform centre = Ui("CenterGoo", w, 0, 0, 120, 120);
+			RectTransform centre = Ui("CenterGoo", d, 0, 0, 120, 120);
 			centre.gameObject.AddComponent<Image>();
 			centre.gameObject.AddComponent<SFCenterGooContainer>();
 			wheel.CenterGooContainer = centre;
