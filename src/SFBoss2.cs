@@ -147,8 +147,8 @@ public class SFBoss2 : SFBossBase {
 
 	void OnHeadCollision(Collision2D coll) {
 		if (coll.gameObject.layer == _gooLayer) {
-			// Hits within 2 seconds of the previous one are ignored.
-			if (hit_time < Time.time - 2) {
+			// Hits within 2 seconds of the previous one, or after death, are ignored.
+			if (hit_time < Time.time - 2 && TEST_HEALTH > 0) {
 				anim.SetTrigger("OnHit");
 				hit_time = Time.time;
 				TEST_HEALTH--;

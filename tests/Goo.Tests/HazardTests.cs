@@ -237,6 +237,12 @@ namespace Goo.Tests
 					Assert.Equal((5 - hit) / 5f, bar.Fill.fillAmount, 3);
 			}
 			Assert.Null(GameObject.Find("BossHealth"));
+			// A hit on the dead boss's head counts no more.
+			Run("wait 1");
+			MoveGoo(14.7f, 0.7f);
+			Run("wait 0.2");
+			MoveGoo(12, 0.7f);
+			Assert.Equal(0, boss.TEST_HEALTH);
 			SFBoss2Bullet[] flying = Object.FindObjectsOfType<SFBoss2Bullet>();
 			Run("wait 7");
 			Assert.Empty(Object.FindObjectsOfType<SFBoss2Bullet>().Except(flying));
