@@ -335,7 +335,8 @@ public class SFHUD : MonoBehaviour {
 				}
 				else
 				{
-					int percentage = (100*goo.CollectibleCount)/maxLittleFlowersAvailable;
+					// 80 percent of fewer than two orbs is none, so such a level scores in full.
+					int percentage = maxLittleFlowersAvailable == 0 ? 100 : (100*goo.CollectibleCount)/maxLittleFlowersAvailable;
 					normalscore.SetTempScore(percentage);
 				}
 			}

@@ -178,6 +178,14 @@ namespace Goo.Tests
 			Find<SFHUD>().ShowFinishMenu();
 			Assert.Equal((100 * count / 8).ToString(), Record("CollectibleScore2"));
 			Assert.False(SoomlaLevelUp.GetMission("CollectibleMission2").IsCompleted());
+
+			// With one orb left, 80 percent of it is none: the finish scores in full.
+			Run("wait 4", "click RetryButton", "wait 3");
+			foreach (SFCollectible orb in SFGooGlobals.Collectibles.GetRange(1, 9))
+				UnityEngine.Object.Destroy(orb.gameObject);
+			Run("wait 0.1");
+			Find<SFHUD>().ShowFinishMenu();
+			Assert.Equal("100", Record("CollectibleScore2"));
 		}
 
 		// Level 2 with its normal and survival missions done, so its time trial is open.
