@@ -135,7 +135,8 @@ public class SFMapScreen : MonoBehaviour
             levelButton.OnFocus = OnLevelButtonFocus;
             var bLocked = false;
 
-            if (levelButton.IsFirstLevel)
+            // First and bonus levels have no gate (SetupSoomlaWorld).
+            if (levelButton.IsFirstLevel || levelButton.IsBonusLevel)
             {
                 bLocked = false;
                 levelButton.SetLocked(false);

@@ -15,6 +15,13 @@ namespace Goo.Tests
 			Assert.Equal(new[] { false, true, true, true }, Map().LevelButtons.Select(b => b.IsLocked()));
 			Assert.Equal(" x 0", Map().CrystalCountText.text);
 			Assert.Equal(new[] { "Level1NormalMode" }, Map().ScrollRect.content.GetComponentsInChildren<Button>(true).Where(b => b.interactable).Select(b => b.name));
+
+			// A bonus level has no gate: it is open from the start.
+			_p = new GooPlayer.Player(_dir);
+			Find<SFStartScreen>().MapScreen.LevelButtons[2].IsBonusLevel = true;
+			Run("click PlayButton", "wait 4");
+			Assert.Equal(new[] { false, true, false, true }, Map().LevelButtons.Select(b => b.IsLocked()));
+			Assert.Equal(" x 0", Map().CrystalCountText.text);
 		}
 
 		[Fact]
