@@ -386,6 +386,8 @@ public class SFEditorLobby : MonoBehaviour
 		levelInfo.Serialize(writer, version);
 		levelInfo.Revision = revision;
 		writer.Write(remainingDataBuf);
+		// A shorter header leaves the file shorter too.
+		file.SetLength(file.Position);
 		file.Close();
 	}
 	
@@ -715,11 +717,16 @@ public class SFEditorLobby : MonoBehaviour
 		JSONObject request = new JSONObject();
 		request.AddField("Id", Levels[_selectedLevel].Id);
 		SFCyvaFenServer.GetInstance().SendRequest("gooLeveldownload", request, delegate(bool v, JSONObject resultObject, byte[] res) {
+			if (!v)
+			{
+				FindObjectOfType<SFEditorMessageBox>().ShowMessage("Failed to connect to server");
+				return;
+			}
 			string levelData = string.Empty;
 			resultObject.GetField(ref levelData, "LevelData");
 			byte[] buf = Convert.FromBase64String(levelData);
 			// Writes the local header followed by the downloaded data.
-			FileStream file = File.OpenWrite(levelInfo.GetFullFileName());
+			FileStream file = File.Create(levelInfo.GetFullFileName());
 			BinaryWriter writer = new BinaryWriter(file);
 			levelInfo.Serialize(writer, -1);
 			writer.Write(buf);

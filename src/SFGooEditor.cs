@@ -1194,9 +1194,7 @@ public class SFGooEditor : MonoBehaviour
     {
         string filePath = Application.persistentDataPath + "/" + fileName;
         SFDebug.Log("saving to file " + filePath);
-        // OpenOrCreate does not truncate, so a shorter save leaves older trailing bytes after the
-        // new data.
-        Stream stream = File.Open(filePath, FileMode.OpenOrCreate);
+        Stream stream = File.Open(filePath, FileMode.Create);
         BinaryWriter writer = new BinaryWriter(stream);
 
         // save the level info and thumbnail

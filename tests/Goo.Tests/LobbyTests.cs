@@ -114,7 +114,7 @@ namespace Goo.Tests
 			Run("click PropsButton", "type LevelNameField Short", "type LevelDescField Wet", "toggle Music2 on", "toggle AllowEditToggle on", "click PropertiesOk");
 			SFEditorLevelInfo header = Header(file, out byte[] after);
 			Assert.Equal(new object[] { "Short", "Wet", 1, true, true }, new object[] { header.Name, header.Description, header.Music, header.AllowEdit, header.IsOwned });
-			Assert.Equal(data, after.Take(data.Length));
+			Assert.Equal(data, after);
 		}
 
 		[Fact]
@@ -194,21 +194,31 @@ namespace Goo.Tests
 		[Fact]
 		public void DownloadedModeListsOtherUsersLevelsAndNameAndExitWork()
 		{
-			Share("Shared");
+			// Alice shares a level with a spinner.
+			Lobby("alice");
+			New("Shared");
+			Run("click EditButton", "wait 1", "toggle ObjectToggle on", "click CategoryHazards", "drag 960 422 400 200", "wait 0.8", "click SaveButton", "click LobbyButton", "wait 1");
+			_server.Command("approve " + Upload());
 			SFEditorLobby lobby = Lobby("bob");
 			New("Own");
 			Run("click RemoteLevelsButton", "click Level_Shared", "click DownloadButton", "click OkButton", "click DownloadedLevelsButton");
 			Assert.Equal(new[] { "Shared" }, Names(lobby));
+			Header(lobby.Levels.Single().GetFullFileName(), out byte[] spinner);
 			Assert.True(Shown("RateButton") && !Shown("PropsButton") && !Shown("DownloadButton"));
-			// The author saves and uploads it again: Download stays for the new revision until it is fetched.
-			Lobby("alice");
-			Run("click Level_Shared", "click EditButton", "wait 1", "click SaveButton", "click LobbyButton", "wait 1");
+			// The author deletes the spinner and uploads it again: Download stays for the new revision until it is fetched,
+			// and then the shorter file holds just the header and the new data.
+			string shared = Lobby("alice").Levels.Single().GetFullFileName();
+			Run("click Level_Shared", "click EditButton", "wait 1", "touch 400 200", "release", "wait 0.3", "click Prop_Delete", "click SaveButton", "click LobbyButton", "wait 1");
 			_server.Command("approve " + Upload());
 			lobby = Lobby("bob");
 			Run("click RemoteLevelsButton", "click Level_Shared");
 			Assert.True(Shown("DownloadButton"));
 			Run("click DownloadButton", "click OkButton");
 			Assert.False(Shown("DownloadButton"));
+			Header(shared, out byte[] data);
+			Header(lobby.Levels.Single().GetFullFileName(), out byte[] got);
+			Assert.Equal(data, got);
+			Assert.True(got.Length < spinner.Length);
 			Run("click LocalLevelsButton");
 			Assert.Equal(new[] { "Own" }, Names(lobby));
 			Run("click RemoteLevelsButton", "click ChangeNameButton", "type UserNameField Bobby", "click UserNameOk");
@@ -219,9 +229,14 @@ namespace Goo.Tests
 		}
 
 		[Fact]
-		public void WithoutServerListAndUploadFailToConnect()
+		public void WithoutServerDownloadListAndUploadFailToConnect()
 		{
+			Share("Up");
+			Lobby("bob");
+			Run("click RemoteLevelsButton", "click Level_Up");
 			_server.Stop();
+			Run("click DownloadButton");
+			Assert.Equal("Failed to connect to server", Text("MessageText"));
 			SFEditorLobby lobby = Lobby("me");
 			New("Offline");
 			Run("click UploadButton", "click OkButton", "type UserNameField Me", "click UserNameOk");
