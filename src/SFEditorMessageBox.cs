@@ -37,21 +37,20 @@ public class SFEditorMessageBox : MonoBehaviour
 
 	public void OnOkButtonClicked(bool ok)
 	{
+		// Hidden before the callback runs, so a callback can open another message.
+		MessageBoxCanvas.gameObject.SetActive(false);
 		if(_action != null)
 		{
-			// The callback runs before hiding, so a callback that opens another message is then
-			// hidden by the line below.
 			_action(ok);
 		}
-		MessageBoxCanvas.gameObject.SetActive(false);
 	}
 
 	public void OnYesButtonClicked(int res)
 	{
+		MessageBoxCanvas.gameObject.SetActive(false);
 		if(_yesNoCancelAction != null)
 		{
 			_yesNoCancelAction(res);
 		}
-		MessageBoxCanvas.gameObject.SetActive(false);
 	}
 }

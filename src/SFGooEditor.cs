@@ -1372,6 +1372,10 @@ public class SFGooEditor : MonoBehaviour
                     int index = _sceneObjects.IndexOf((GameObject)val);
                     writer.Write(index);
                 }
+                else if (var.Type == SFEditorVariableType.String)
+                {
+                    writer.Write((string)val);
+                }
                 else if (var.Type == SFEditorVariableType.Rectangle)
                 {
                     Rect r = (Rect)val;
