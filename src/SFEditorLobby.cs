@@ -81,8 +81,8 @@ public class SFEditorLobby : MonoBehaviour
 	{
 		// Each arrow is hidden once the list is scrolled to that end, so it only shows when more
 		// content lies in that direction.
-		ScrollUpArrow.color = new Color(1.0f, 1.0f, 1.0f, ScrollRect.verticalNormalizedPosition <= 0.0f ? 0.0f : 1.0f);
-		ScrollDownArrow.color = new Color(1.0f, 1.0f, 1.0f, ScrollRect.verticalNormalizedPosition >= 1.0f ? 0.0f : 1.0f);
+		ScrollUpArrow.color = new Color(1.0f, 1.0f, 1.0f, ScrollRect.verticalNormalizedPosition >= 1.0f ? 0.0f : 1.0f);
+		ScrollDownArrow.color = new Color(1.0f, 1.0f, 1.0f, ScrollRect.verticalNormalizedPosition <= 0.0f ? 0.0f : 1.0f);
 	}
 
 	/// <summary>
@@ -250,7 +250,11 @@ public class SFEditorLobby : MonoBehaviour
 							// The fetched thumbnail is also written into the local file header, so
 							// later loads need no request.
 							levelInfo.ThumbnailData = Convert.FromBase64String(thumbData);
-							UpdateThumbnail(levelInfo);
+							// Drawn only while this level is still the selected one.
+							if (_selectedLevel != -1 && Levels[_selectedLevel] == levelInfo)
+							{
+								UpdateThumbnail(levelInfo);
+							}
 							UpdateLevelHeader(levelInfo);
 						}
 					});
@@ -371,24 +375,30 @@ public class SFEditorLobby : MonoBehaviour
 		{
 			return;
 		}
-		BinaryReader reader = new BinaryReader(file);
-		SFEditorLevelInfo dummy = new SFEditorLevelInfo();
-		int version = dummy.Deserialize(reader);
-		// The tail is read before seeking back, because the new header may differ in length from
-		// the old one.
-		int remainingLength = (int)(file.Length - file.Position);
-		byte[] remainingDataBuf = reader.ReadBytes(remainingLength);
-		file.Seek(0, SeekOrigin.Begin);
-		BinaryWriter writer = new BinaryWriter(file);
-		// The file keeps its revision too: a local copy's revision moves only with its data.
-		int revision = levelInfo.Revision;
-		levelInfo.Revision = dummy.Revision;
-		levelInfo.Serialize(writer, version);
-		levelInfo.Revision = revision;
-		writer.Write(remainingDataBuf);
-		// A shorter header leaves the file shorter too.
-		file.SetLength(file.Position);
-		file.Close();
+		try
+		{
+			BinaryReader reader = new BinaryReader(file);
+			SFEditorLevelInfo dummy = new SFEditorLevelInfo();
+			int version = dummy.Deserialize(reader);
+			// The tail is read before seeking back, because the new header may differ in length from
+			// the old one.
+			int remainingLength = (int)(file.Length - file.Position);
+			byte[] remainingDataBuf = reader.ReadBytes(remainingLength);
+			file.Seek(0, SeekOrigin.Begin);
+			BinaryWriter writer = new BinaryWriter(file);
+			// The file keeps its revision too: a local copy's revision moves only with its data.
+			int revision = levelInfo.Revision;
+			levelInfo.Revision = dummy.Revision;
+			levelInfo.Serialize(writer, version);
+			levelInfo.Revision = revision;
+			writer.Write(remainingDataBuf);
+			// A shorter header leaves the file shorter too.
+			file.SetLength(file.Position);
+		}
+		finally
+		{
+			file.Close();
+		}
 	}
 	
 	public void OnDeleteButtonClicked()
@@ -492,7 +502,8 @@ public class SFEditorLobby : MonoBehaviour
 		levelObject.AddField("Id", levelInfo.Id);
 		levelObject.AddField("LevelName", levelInfo.Name);
 		levelObject.AddField("Author", levelInfo.AuthorName);
-		FileStream file = new FileStream(levelInfo.GetFullFileName(), FileMode.Open);
+		// Closed on a failed read too.
+		using FileStream file = new FileStream(levelInfo.GetFullFileName(), FileMode.Open);
 		//read header
 		SFEditorLevelInfo dummyLevelInfo = new SFEditorLevelInfo();
 		BinaryReader headerReader = new BinaryReader(file);
@@ -592,7 +603,8 @@ public class SFEditorLobby : MonoBehaviour
 			SFEditorLevelInfo levelInfo = null;
 			try
 			{
-				FileStream file = fileInfo.Open(FileMode.Open);
+				// Closed on a failed read too.
+				using FileStream file = fileInfo.Open(FileMode.Open);
 				BinaryReader reader = new BinaryReader(file);
 				levelInfo = new SFEditorLevelInfo();
 				levelInfo.Deserialize(reader);
@@ -733,7 +745,7 @@ public class SFEditorLobby : MonoBehaviour
 			file.Close();
 			// The selection may have moved while waiting, so the details refresh only if the same
 			// level is still selected.
-			if (Levels[_selectedLevel] == levelInfo)
+			if (_selectedLevel != -1 && Levels[_selectedLevel] == levelInfo)
 			{
 				SetSelectedLevel(_selectedLevel);
 			}
