@@ -10,7 +10,8 @@ public class SFFps : MonoBehaviour {
 	float updaterate = 1;
 
 	void Start () {
-
+		// The first window starts now, however late the component starts.
+		update = Time.time;
 	}
 
 	void Update () {

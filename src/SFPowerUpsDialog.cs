@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -17,8 +18,9 @@ public class SFPowerUpsDialog : MonoBehaviour {
 	private void Awake() {
 		CloseButton.OnClickAction = OnCloseButtonClicked;
 		_levelButtons = Object.FindObjectsOfType<SFLevelButton>();
-		// One saved state per hidden button, matched by index.
-		_previousButtonsStates = new bool[ButtonsToHide.Length];
+		// One saved state per hidden button, matched by index; a close before the delayed hide
+		// restores the states the buttons have now.
+		_previousButtonsStates = ButtonsToHide.Select(b => b.gameObject.activeSelf).ToArray();
 	}
 	
 	private void OnEnable () {
@@ -58,7 +60,11 @@ public class SFPowerUpsDialog : MonoBehaviour {
 		if (timeMgr != null && !active) {
 			timeMgr.AddTimer(0.15f, delegate() 
 			{ 
-				UpdateButtonsState(active);
+				// Nothing to hide once the dialog has closed again.
+				if (isActiveAndEnabled)
+				{
+					UpdateButtonsState(active);
+				}
 			});
 		} else {
 			UpdateButtonsState(active);
