@@ -53,11 +53,12 @@ namespace Goo.Tests
 			return id;
 		}
 
-		// A level of user alice, uploaded and approved.
-		void Share(string name)
+		// A level of user alice, edited by the given commands, uploaded and approved.
+		void Share(string name, params string[] edit)
 		{
 			Lobby("alice");
 			New(name);
+			Run(edit);
 			_server.Command("approve " + Upload());
 		}
 
@@ -195,10 +196,7 @@ namespace Goo.Tests
 		public void DownloadedModeListsOtherUsersLevelsAndNameAndExitWork()
 		{
 			// Alice shares a level with a spinner.
-			Lobby("alice");
-			New("Shared");
-			Run("click EditButton", "wait 1", "toggle ObjectToggle on", "click CategoryHazards", "drag 960 422 400 200", "wait 0.8", "click SaveButton", "click LobbyButton", "wait 1");
-			_server.Command("approve " + Upload());
+			Share("Shared", "click EditButton", "wait 1", "toggle ObjectToggle on", "click CategoryHazards", "drag 960 422 400 200", "wait 0.8", "click SaveButton", "click LobbyButton", "wait 1");
 			SFEditorLobby lobby = Lobby("bob");
 			New("Own");
 			Run("click RemoteLevelsButton", "click Level_Shared", "click DownloadButton", "click OkButton", "click DownloadedLevelsButton");
