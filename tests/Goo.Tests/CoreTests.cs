@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Goo.Tests
 {
-	// Issue 3 (start screen, loader, services, registration) and issue 9 job 6 (the options list).
+	// The start screen, loader, services and registration, and the options list.
 	public class CoreTests : GameTest
 	{
 		[Fact]

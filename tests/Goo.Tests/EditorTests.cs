@@ -7,7 +7,7 @@ using Object = UnityEngine.Object;
 
 namespace Goo.Tests
 {
-	// Issue 7: the level editor (placing, selecting, editing, painting, saving, loading and play-testing levels).
+	// The level editor (placing, selecting, editing, painting, saving, loading and play-testing levels).
 	public class EditorTests : GameTest
 	{
 		SFGooEditor _ed;

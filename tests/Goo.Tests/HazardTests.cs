@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Goo.Tests
 {
-	// Issue 6: the hazards of level 3, the enemies, the two bosses of level 4 and the test ball.
+	// The hazards of level 3, the enemies, the two bosses of level 4 and the test ball.
 	public class HazardTests : GameTest
 	{
 		static T Named<T>(string name) { return GameObject.Find(name).GetComponent<T>(); }

@@ -59,7 +59,7 @@ namespace Goo.Tests
 		}
 	}
 
-	// Issue 5: playing a level (goo, HUD, orbs, pause, hurt and death, checkpoints, the finish and its scores).
+	// Playing a level (goo, HUD, orbs, pause, hurt and death, checkpoints, the finish and its scores).
 	public class LevelTests : GameTest
 	{
 		static string Record(string score) { return KeyValueStorage.GetValue("soomla.levelup.scores." + score + ".record"); }

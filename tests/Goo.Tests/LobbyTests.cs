@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Goo.Tests
 {
-	// Issue 8: the editor lobby through the player, beside the level server stand-in run in-process.
+	// The editor lobby through the player, beside the level server stand-in run in-process.
 	public class LobbyTests : GameTest
 	{
 		readonly string _url;

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Goo.Tests
 {
-	// Issue 4: the map screen (locks, selection, modes, unlocks, back) and the intro.
+	// The map screen (locks, selection, modes, unlocks, back) and the intro.
 	public class MapTests : GameTest
 	{
 		[Fact]

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Goo.Tests
 {
-	// Issue 9 jobs 1-5: the power-ups dialog, the ability wheel, crystal upgrades and the tutorials.
+	// The power-ups dialog, the ability wheel, crystal upgrades and the tutorials.
 	public class PowerUpsTests : GameTest
 	{
 		static SFAbility Ability(SFAbilityTypes type) { return SFSingleton<SFAbilityManager>.Instance.GetAbility(type); }

@@ -4,7 +4,7 @@ using static GooPlayer.Scenes;
 
 namespace GooPlayer
 {
-	// The editor scene's lobby (issue 8): the level list, the selected level's details and buttons, the
+	// The editor scene's lobby: the level list, the selected level's details and buttons, the
 	// three list modes, paging, the user name panel and the lobby's four dialogs.
 	public static partial class EditorScene
 	{

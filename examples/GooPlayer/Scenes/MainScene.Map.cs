@@ -4,7 +4,7 @@ using static GooPlayer.Scenes;
 
 namespace GooPlayer
 {
-	// The map screen of scene "main" (issues 4 and 9): four level buttons on a scrolling map, the mode and
+	// The map screen of scene "main": four level buttons on a scrolling map, the mode and
 	// gear templates, the walker, the power-ups dialog with the ability wheel, and the tutorials. The
 	// caller links StartScreen and GooLevelLoader.
 	public static partial class MainScene
