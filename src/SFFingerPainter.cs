@@ -210,7 +210,7 @@ public class SFFingerPainter : MonoBehaviour
 	/// <summary>
 	/// Each new outline point takes the styles of the old point nearest to it in the world.
 	/// </summary>
-	public void TransferStyle2(List<SFSplineRenderPoint> oldRenderPoints, SFSplinePoint[] oldPoints, Matrix4x4 oldMatrix,
+	public void TransferStyle(List<SFSplineRenderPoint> oldRenderPoints, SFSplinePoint[] oldPoints, Matrix4x4 oldMatrix,
 		List<SFSplineRenderPoint> newRenderPoints, SFSplinePoint[] newPoints, Matrix4x4 newMatrix)
 	{
 		bool[][] styles = new bool[newPoints.Length][];

@@ -72,7 +72,7 @@ public class SFGooEditor : MonoBehaviour
 
     void Start()
     {
-        Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
         Time.timeScale = 0;
         FingerPainter.transform.parent.gameObject.SetActive(false);
@@ -782,7 +782,7 @@ public class SFGooEditor : MonoBehaviour
             _editedShape.transform.rotation = Quaternion.identity;
             Matrix4x4 newMatrix = _editedShape.transform.localToWorldMatrix;
 
-            FingerPainter.TransferStyle2(oldRenderPoints,
+            FingerPainter.TransferStyle(oldRenderPoints,
                                           oldPoints,
                                           oldMatrix,
                                           _editedShape.RenderPoints,
@@ -796,11 +796,11 @@ public class SFGooEditor : MonoBehaviour
                 int count = 0;
                 foreach (Transform mem in group.Members)
                 {
-                    Matrix4x4 oldMatrix2 = oldMatrices[count++];
-                    mem.transform.position = oldMatrix2.GetColumn(3);
+                    Matrix4x4 oldMemberMatrix = oldMatrices[count++];
+                    mem.transform.position = oldMemberMatrix.GetColumn(3);
                     // The old rotation is recovered from the matrix's forward and up columns.
                     mem.transform.rotation = Quaternion.LookRotation(
-                        oldMatrix2.GetColumn(2), oldMatrix2.GetColumn(1));
+                        oldMemberMatrix.GetColumn(2), oldMemberMatrix.GetColumn(1));
                 }
             }
             SelectionGizmo.UpdateGizmo();
@@ -975,13 +975,13 @@ public class SFGooEditor : MonoBehaviour
             SFEditorMessageBox box = FindObjectOfType<SFEditorMessageBox>();
             box.ShowMessage("Do you want to save changes in " + 
                             EditorLevelInfo.Name + "?", null, false,
-                (int yes) =>
+                (int button) =>
                 {
-                    if (yes == 2)
+                    if (button == 2)
                     {
                         return;
                     }
-                    if (yes == 0)
+                    if (button == 0)
                     {
                         OnSave();
                     }
@@ -1038,8 +1038,7 @@ public class SFGooEditor : MonoBehaviour
 
         // GetBuffer may be longer than the written data. Only the first object record is read, so
         // any trailing bytes are ignored.
-        MemoryStream ms2 = new MemoryStream(ms.GetBuffer());
-        BinaryReader reader = new BinaryReader(ms2);
+        BinaryReader reader = new BinaryReader(new MemoryStream(ms.GetBuffer()));
         GameObject ret = DeserializeObject(reader, 100000);
         SFEditorGroup group = obj.GetComponent<SFEditorGroup>();
         if (group != null)
@@ -1364,7 +1363,7 @@ public class SFGooEditor : MonoBehaviour
                 {
                     if (val == null)
                     {
-                        writer.Write((int)(-1));
+                        writer.Write(-1);
                         continue;
                     }
                     // References are stored as indices into _sceneObjects. An object outside the
@@ -1408,9 +1407,7 @@ public class SFGooEditor : MonoBehaviour
             SFEditorGroup group = obj.GetComponent<SFEditorGroup>();
             if (group != null)
             {
-                HashSet<Transform> members = group.Members;
-                int len2 = members.Count;
-                writer.Write(len2);
+                writer.Write(group.Members.Count);
                 foreach (Transform mem in group.Members)
                 {
                     int index = _sceneObjects.IndexOf(mem.gameObject);
@@ -1485,8 +1482,8 @@ public class SFGooEditor : MonoBehaviour
         // deserialize the free orbs
         if (version >= 6)
         {
-            int oilCount = reader.ReadInt32();
-            for (int i = 0; i < oilCount; ++i)
+            int freeOrbCount = reader.ReadInt32();
+            for (int i = 0; i < freeOrbCount; ++i)
             {
                 float x = reader.ReadSingle();
                 float y = reader.ReadSingle();
