@@ -54,8 +54,8 @@ public class SFEditorObject : MonoBehaviour
 			SFDebug.LogError("failed to find compnent type " + comp);
 			return;
 		}
-		var mtype = gameObject.GetComponent(type);
-		if (mtype == null)
+		var component = gameObject.GetComponent(type);
+		if (component == null)
 		{
 			gameObject.AddComponent(type);
 			Components.Add(comp);
@@ -73,10 +73,10 @@ public class SFEditorObject : MonoBehaviour
 		ComponentTypes.TryGetValue(comp, out type);
 		if (type != null)
 		{
-			var mtype = gameObject.GetComponent(type);
-			if (mtype != null)
+			var component = gameObject.GetComponent(type);
+			if (component != null)
 			{
-				Destroy(mtype);
+				Destroy(component);
 			}
 		}
 		Components.Remove(comp);
@@ -176,8 +176,6 @@ public class SFEditorObject : MonoBehaviour
 						// fog keeps affecting it.
 						_tintColor = (Color) val;
 
-						SFFogSettings[] fogs = FindObjectsOfType<SFFogSettings>();
-
 						foreach (SpriteRenderer sprite in sprites)
 						{
 							sprite.material.SetColor("_Color", _tintColor);
@@ -221,13 +219,13 @@ public class SFEditorObject : MonoBehaviour
 				SetValueMethod = delegate(object val)
 				{
 					Rect r = (Rect) val;
-					Rect r1 = new Rect(transform.position.x, transform.position.y - col.size.y, col.size.x, col.size.y);
+					Rect currentRect = new Rect(transform.position.x, transform.position.y - col.size.y, col.size.x, col.size.y);
 					
 					// The left and top edges stay pinned to the transform, so only the right and
 					// bottom edges can be dragged. Assigning xMin and yMax keeps the opposite
 					// edges, so the size changes accordingly.
-					r.xMin = r1.xMin;
-					r.yMax = r1.yMax;
+					r.xMin = currentRect.xMin;
+					r.yMax = currentRect.yMax;
 					
 					col.size = r.size;
 					// Half-size offset keeps the box's top-left corner on the transform, matching
@@ -259,13 +257,13 @@ public class SFEditorObject : MonoBehaviour
 				{
 					// Reports true if any collider is enabled, while the setter switches them all
 					// together.
-					bool v = false;
+					bool anyEnabled = false;
 					foreach (Collider2D col in cols)
 					{
 						if(col.enabled)
-							v = true;
+							anyEnabled = true;
 					}
-					return v;
+					return anyEnabled;
 				},
 				SetValueMethod =delegate(object v)
 				{
@@ -1006,7 +1004,7 @@ public class SFEditorObject : MonoBehaviour
 				SetValueMethod = delegate(object val)
 				{
 					Rect r = (Rect) val;
-					trigger.offset = (Vector2)r.center - (Vector2)transform.position;
+					trigger.offset = r.center - (Vector2)transform.position;
 					trigger.size = r.size;
 				}
 			}

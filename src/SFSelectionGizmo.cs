@@ -408,7 +408,7 @@ public class SFSelectionGizmo : MonoBehaviour
 		MaterialSelector.gameObject.SetActive(spline != null);
 
 		foreach(SFVariableCategory category in editorObject.VariableCategories) {
-			RectTransform newCategorySeparator = (RectTransform)Instantiate(SeparatorTemplate);
+			RectTransform newCategorySeparator = Instantiate(SeparatorTemplate);
 			newCategorySeparator.SetParent(SeparatorTemplate.transform.parent, false);
 			newCategorySeparator.FindChild("Text").GetComponent<Text>().text = category.Name;
 			newCategorySeparator.gameObject.SetActive(true);
@@ -418,7 +418,7 @@ public class SFSelectionGizmo : MonoBehaviour
 			for(int i=0;i<category.ActionCount;i++) {
 				SFEditorAction action = editorObject.EditorActions[category.ActionStart + i];
 
-				Button newButton = (Button)Instantiate(ActionButtonTemplate);
+				Button newButton = Instantiate(ActionButtonTemplate);
 				newButton.transform.SetParent(ActionButtonTemplate.transform.parent, false);
 				newButton.gameObject.SetActive(true);
 				newButton.transform.FindChild("Text").GetComponent<Text>().text = action.Name;
@@ -458,7 +458,6 @@ public class SFSelectionGizmo : MonoBehaviour
 				SFDebug.Log("pointer up event!toggle=" + newToggle.isOn + " variable name=" + editorVariable.Name);
 
 				// toggles are kind of annoying because it alr auto-toggles itself and also the 
-				PointerEventData eventData = baseData as PointerEventData;
 				// At PointerUp the toggle has not yet flipped itself, so the new value is the
 				// opposite of isOn.
 				editorVariable.SetValueMethod.Invoke(!newToggle.isOn);
@@ -517,20 +516,20 @@ public class SFSelectionGizmo : MonoBehaviour
 			newVariableFloatObj.transform.SetParent(parent ?? FloatSliderTemplate.transform.parent,false);
 			newVariableFloatObj.SetActive(true);
 			container = newVariableFloatObj;
-			float natVal = (float)variable.GetValueMethod.Invoke();
+			float initialValue = (float)variable.GetValueMethod.Invoke();
 
 			// The template's child order is fixed: 1 is the name, 2 is the number, 3 is the
 			// slider.
 			Slider slider = newVariableFloatObj.transform.GetChild(3).GetComponent<Slider>();
 			slider.minValue = variable.MinValue;
 			slider.maxValue = variable.MaxValue;
-			slider.value = natVal;
+			slider.value = initialValue;
 
 			Text nameText = newVariableFloatObj.transform.GetChild(1).GetComponent<Text>();
 			Text numberText = newVariableFloatObj.transform.GetChild(2).GetComponent<Text>();
 			nameText.text = editorVariable.Name;
 
-			numberText.text = string.Format("{0:N1}",natVal);
+			numberText.text = string.Format("{0:N1}",initialValue);
 
 			slider.onValueChanged.AddListener((float newValue) => {
 				numberText.text =  string.Format("{0:N1}",newValue);
@@ -557,7 +556,7 @@ public class SFSelectionGizmo : MonoBehaviour
 		}
 
 		if (variable.Type == SFEditorVariableType.Color) {
-			RectTransform newColor = (RectTransform)Instantiate(ColorTemplate);
+			RectTransform newColor = Instantiate(ColorTemplate);
 			newColor.transform.SetParent(parent ?? FloatSliderTemplate.transform.parent,false);
 			newColor.gameObject.SetActive(true);
 			container = newColor.gameObject;
@@ -730,7 +729,7 @@ public class SFSelectionGizmo : MonoBehaviour
 			if (editorObject.Components.Contains(comp)) {
 				continue;
 			}
-			Button newButton = (Button)Instantiate(ComponentButtonTemplate);
+			Button newButton = Instantiate(ComponentButtonTemplate);
 			newButton.transform.SetParent(ComponentPanel, false);
 			newButton.gameObject.SetActive(true);
 			newButton.transform.FindChild("Text").GetComponent<Text>().text = comp;
@@ -773,7 +772,7 @@ public class SFSelectionGizmo : MonoBehaviour
 				continue;
 			}
 			foreach(string comp in editorObject.Components) {
-				Button newButton = (Button)Instantiate(ComponentButtonTemplate);
+				Button newButton = Instantiate(ComponentButtonTemplate);
 				newButton.transform.SetParent(ComponentPanel);
 				newButton.gameObject.SetActive(true);
 				newButton.transform.FindChild("Text").GetComponent<Text>().text = comp;
