@@ -143,7 +143,7 @@ public class SFMapScreen : MonoBehaviour
             }
             else
             {
-                var gate = SoomlaLevelUp.GetGate("Gate" + levelButton.UniqueId);
+                var gate = SoomlaLevelUp.GetGate(SFGooGlobals.IdGate + levelButton.UniqueId);
                 bLocked = !gate.IsOpen();
 
                 // LevelIndex is 1-based, so the preceding level sits at array slot LevelIndex - 2.
@@ -152,7 +152,7 @@ public class SFMapScreen : MonoBehaviour
                 var precedingLevel = LevelButtons[levelButton.LevelIndex - 2];
                 // On a first completion the newly unlocked button stays locked here, so the
                 // animation fired from OnLoaderDisabled can open it.
-                levelButton.SetLocked(bLocked || (levelButton.LevelIndex == unlockIndex && GetLevelCompletedTimes("Level" + precedingLevel.UniqueId) == 1));
+                levelButton.SetLocked(bLocked || (levelButton.LevelIndex == unlockIndex && GetLevelCompletedTimes(SFGooGlobals.IdLevel + precedingLevel.UniqueId) == 1));
             }
 
             if (!levelButton.IsBossLevel)
@@ -160,7 +160,7 @@ public class SFMapScreen : MonoBehaviour
             else 
                     levelButton.AttachButton(ChallengeButtonTemplate, 0, !bLocked);
 
-            var mission = SoomlaLevelUp.GetMission("CollectibleMission" + levelButton.UniqueId);
+            var mission = SoomlaLevelUp.GetMission(SFGooGlobals.IdCollectibleMission + levelButton.UniqueId);
             levelButton.AttachGear(MissionGearTemplate, 0, mission.IsCompleted());
             levelButton.NormalModeCompleted = mission.IsCompleted();
 
@@ -169,7 +169,7 @@ public class SFMapScreen : MonoBehaviour
                 // Survival is offered once the normal mission is done. Each later mode checks the
                 // mission fetched just before it, which chains normal to survival to time trial.
                 levelButton.AttachButton(SurvivalButtonTemplate, 1, mission.IsCompleted());
-                mission = SoomlaLevelUp.GetMission("SurvivalMission" + levelButton.UniqueId);
+                mission = SoomlaLevelUp.GetMission(SFGooGlobals.IdSurvivalMission + levelButton.UniqueId);
                 levelButton.AttachGear(MissionGearTemplate, 1, mission.IsCompleted());
                 levelButton.SurvivalModeCompleted = mission.IsCompleted();
             }
@@ -177,7 +177,7 @@ public class SFMapScreen : MonoBehaviour
             if (levelButton.HasTimeTrial)
             {
                 levelButton.AttachButton(TimeTrialButtonTemplate, 2, mission.IsCompleted());
-                mission = SoomlaLevelUp.GetMission("TimeTrialMission" + levelButton.UniqueId);
+                mission = SoomlaLevelUp.GetMission(SFGooGlobals.IdTimeTrialMission + levelButton.UniqueId);
                 levelButton.AttachGear(MissionGearTemplate, 2, mission.IsCompleted());
                 levelButton.TimetrialModeCompleted = mission.IsCompleted();
             }
@@ -253,7 +253,7 @@ public class SFMapScreen : MonoBehaviour
 
             foreach (var levelButton in LevelButtons)
             {
-                Level level = new Level("Level" + levelButton.UniqueId);
+                Level level = new Level(SFGooGlobals.IdLevel + levelButton.UniqueId);
                 level.Name = levelButton.LevelName;
                 world1.AddInnerWorld(level);
 
@@ -261,23 +261,23 @@ public class SFMapScreen : MonoBehaviour
                 if (!levelButton.IsFirstLevel && !levelButton.IsBonusLevel)
                 {
                     var precedingLevel = LevelButtons[levelButton.LevelIndex - 2];
-                    level.Gate = new WorldCompletionGate("Gate" + levelButton.UniqueId, "Level" + precedingLevel.UniqueId);
+                    level.Gate = new WorldCompletionGate(SFGooGlobals.IdGate + levelButton.UniqueId, SFGooGlobals.IdLevel + precedingLevel.UniqueId);
                 }
                 
-                Score collectibleScore = new Score("CollectibleScore" + levelButton.UniqueId, levelButton.LevelName + " Collectible Percentage", true);
+                Score collectibleScore = new Score(SFGooGlobals.IdCollectibleScore + levelButton.UniqueId, levelButton.LevelName + " Collectible Percentage", true);
                 level.AddScore(collectibleScore);
                 // The normal mission completes when the collectible score records 100.
-                Mission collectibleMission = new RecordMission("CollectibleMission" + levelButton.UniqueId, levelButton.LevelName + " All Collectibles", collectibleScore.ID, 100);
+                Mission collectibleMission = new RecordMission(SFGooGlobals.IdCollectibleMission + levelButton.UniqueId, levelButton.LevelName + " All Collectibles", collectibleScore.ID, 100);
                 level.AddMission(collectibleMission);
 
                 if (levelButton.HasSurvival)
                 {
-                    Score survivalScore = new Score("SurvivalScore" + levelButton.UniqueId, levelButton.LevelName + " Death Count", false);
+                    Score survivalScore = new Score(SFGooGlobals.IdSurvivalScore + levelButton.UniqueId, levelButton.LevelName + " Death Count", false);
                     // Death count starts at 100 and lower is better, so the mission needs a record
                     // of 0 deaths.
                     survivalScore.StartValue = 100;
                     level.AddScore(survivalScore);
-                    Mission survivalMission = new RecordMission("SurvivalMission" + levelButton.UniqueId, levelButton.LevelName + " No Lives Lost", survivalScore.ID, 0);
+                    Mission survivalMission = new RecordMission(SFGooGlobals.IdSurvivalMission + levelButton.UniqueId, levelButton.LevelName + " No Lives Lost", survivalScore.ID, 0);
                     level.AddMission(survivalMission);
                 }
 
@@ -285,15 +285,15 @@ public class SFMapScreen : MonoBehaviour
                 {
                     // Best time starts high, so any finished run becomes the record.
                     var topScore = 100000;
-                    Score timeTrialScore = new Score("TimeTrialScore" + levelButton.UniqueId, levelButton.LevelName + " Best Time", false);
+                    Score timeTrialScore = new Score(SFGooGlobals.IdTimeTrialScore + levelButton.UniqueId, levelButton.LevelName + " Best Time", false);
                     timeTrialScore.StartValue = topScore;
                     level.AddScore(timeTrialScore);
-                    Mission timeTrialMission = new RecordMission("TimeTrialMission" + levelButton.UniqueId, levelButton.LevelName + " Time Trial", timeTrialScore.ID, levelButton.TimeTrialSecs);
+                    Mission timeTrialMission = new RecordMission(SFGooGlobals.IdTimeTrialMission + levelButton.UniqueId, levelButton.LevelName + " Time Trial", timeTrialScore.ID, levelButton.TimeTrialSecs);
                     // The record gate is set again from the same values that were given to the
                     // mission.
-                    var tm = (RecordGate)timeTrialMission.Gate;
-                    tm.DesiredRecord = levelButton.TimeTrialSecs;
-                    tm.AssociatedScoreId = timeTrialScore.ID;
+                    var timeTrialGate = (RecordGate)timeTrialMission.Gate;
+                    timeTrialGate.DesiredRecord = levelButton.TimeTrialSecs;
+                    timeTrialGate.AssociatedScoreId = timeTrialScore.ID;
                     
                     level.AddMission(timeTrialMission);
                 }
@@ -319,8 +319,8 @@ public class SFMapScreen : MonoBehaviour
         if (_selectedLevelButton)
             _selectedLevelButton.SetSelected(false);
 
-        Animator i = GetComponent<Animator>();
-        i.SetBool("IsLevelSelected", true);
+        Animator anim = GetComponent<Animator>();
+        anim.SetBool("IsLevelSelected", true);
 
         // LevelIndex is used here before the null check can matter. A null argument fails at this
         // line.
@@ -351,8 +351,8 @@ public class SFMapScreen : MonoBehaviour
         if (_selectedLevelButton)
             _selectedLevelButton.SetSelected(false);
 
-        var i = GetComponent<Animator>();
-        i.SetBool("IsLevelSelected", true);
+        var anim = GetComponent<Animator>();
+        anim.SetBool("IsLevelSelected", true);
 
         _selectedLevelButton = levelButton;
 
@@ -503,7 +503,7 @@ public class SFMapScreen : MonoBehaviour
             var precedingLevel = LevelButtons[unlockLevelBtn.LevelIndex - 2];
             // Only the first completion plays the unlock animation. Repeat completions just move
             // the walker.
-            if (GetLevelCompletedTimes("Level" + precedingLevel.UniqueId) == 1)
+            if (GetLevelCompletedTimes(SFGooGlobals.IdLevel + precedingLevel.UniqueId) == 1)
                 unlockLevelBtn.UnLock();
             else
             {
