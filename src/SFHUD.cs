@@ -78,10 +78,10 @@ public class SFHUD : MonoBehaviour {
 		}
 
 		if (SoomlaLevelUp.InitialWorld != null) {
-			Level defaultLevel = SoomlaLevelUp.GetLevel(SFGooGlobals.IdLevel + SFGooGlobals.LevelIndex);
-			if (defaultLevel != null) {
-				SFDebug.Log("Starting level : " + defaultLevel.Name);
-				defaultLevel.Start();
+			Level currentLevel = SoomlaLevelUp.GetLevel(SFGooGlobals.IdLevel + SFGooGlobals.LevelIndex);
+			if (currentLevel != null) {
+				SFDebug.Log("Starting level : " + currentLevel.Name);
+				currentLevel.Start();
 				Mission timeTrialMission = SoomlaLevelUp.GetMission(SFGooGlobals.IdTimeTrialMission + SFGooGlobals.LevelIndex);
 				SFDebug.Log("hudcanvas start get time trial mission. mission=" + timeTrialMission);
 				if (timeTrialMission != null) {
@@ -120,23 +120,23 @@ public class SFHUD : MonoBehaviour {
 	}
 
 	void Update () {
-		float deltaTime = Time.time - SFGooGlobals.LevelStartTime;
+		float elapsedTime = Time.time - SFGooGlobals.LevelStartTime;
 		if (TimeCountDownObject != null && TimeCountDownObject.activeSelf) {
-			float time2 = SFGooGlobals.TimeTrialTime - deltaTime;
-			if (time2 < 0)
+			float remainingTime = SFGooGlobals.TimeTrialTime - elapsedTime;
+			if (remainingTime < 0)
 			{
 				if (!_runOutOfTime) {
 					SFDebug.Log("hudcanvas time trial run out of time" + 
-									" deltatime=" + deltaTime + " timetrialtime=" + SFGooGlobals.TimeTrialTime);
+									" deltatime=" + elapsedTime + " timetrialtime=" + SFGooGlobals.TimeTrialTime);
 					_runOutOfTime = true;
 					ShowFinishMenu(true);
 				}
-				time2 = 0.0f;
+				remainingTime = 0.0f;
 			}
 			var text = TimeCountDownObject.GetComponentInChildren<Text>();
-			text.text = SFGooGlobals.FormatTime(time2);
+			text.text = SFGooGlobals.FormatTime(remainingTime);
 		}
-		TimeText.text = "" + (int)deltaTime;
+		TimeText.text = "" + (int)elapsedTime;
 
 		if (goo.CollectibleCount > collectible_text) {
 			if (!collecting) {
@@ -146,8 +146,8 @@ public class SFHUD : MonoBehaviour {
 			anim.SetTrigger("collectible_collect");
 			collect_time = Time.time;
 			collectible_text = goo.CollectibleCount;
-			int maxLittleFlowersAvailable = (int)(goo.TotalCollectibleCount * 0.8f);
-			CollectibleText.text = goo.CollectibleCount + "/" + maxLittleFlowersAvailable;
+			int requiredCollectibles = (int)(goo.TotalCollectibleCount * 0.8f);
+			CollectibleText.text = goo.CollectibleCount + "/" + requiredCollectibles;
 		}
 
 		if (collecting && collect_time < Time.time - 5) {
@@ -177,14 +177,13 @@ public class SFHUD : MonoBehaviour {
 
 		FinalCollectiblesText.text = goo.CollectibleCount + "/" + goo.TotalCollectibleCount;
 
-		float deltaTime = Time.time - SFGooGlobals.LevelStartTime;
-		FinalTimeText.text = SFGooGlobals.FormatTime(deltaTime);
+		float elapsedTime = Time.time - SFGooGlobals.LevelStartTime;
+		FinalTimeText.text = SFGooGlobals.FormatTime(elapsedTime);
 
-		SFLevelInfo levelInfo = FindObjectOfType<SFLevelInfo>();
 		if (SoomlaLevelUp.InitialWorld != null) {
-			Level defaultLevel = SoomlaLevelUp.GetLevel(SFGooGlobals.IdLevel + SFGooGlobals.LevelIndex);
-			if (defaultLevel != null) {
-				LevelNameText.text = defaultLevel.Name;
+			Level currentLevel = SoomlaLevelUp.GetLevel(SFGooGlobals.IdLevel + SFGooGlobals.LevelIndex);
+			if (currentLevel != null) {
+				LevelNameText.text = currentLevel.Name;
 			}
 		}
 
@@ -261,10 +260,10 @@ public class SFHUD : MonoBehaviour {
 		SFCheckPoint.ClearCheckPoints();
 		Time.timeScale = 1;
 		if (SoomlaLevelUp.InitialWorld != null) {
-			Level defaultLevel = SoomlaLevelUp.GetLevel(SFGooGlobals.IdLevel + SFGooGlobals.LevelIndex);
-			if (defaultLevel.State == Level.LevelState.Running || 
-				defaultLevel.State == Level.LevelState.Paused) {
-				defaultLevel.End(false); //clean it up
+			Level currentLevel = SoomlaLevelUp.GetLevel(SFGooGlobals.IdLevel + SFGooGlobals.LevelIndex);
+			if (currentLevel.State == Level.LevelState.Running || 
+				currentLevel.State == Level.LevelState.Paused) {
+				currentLevel.End(false); //clean it up
 			}
 		}
 		SFGooGlobals.GooPlayMode = SFGooPlayMode.Normal;
@@ -324,10 +323,10 @@ public class SFHUD : MonoBehaviour {
 			}
 			if (SFGooGlobals.GooPlayMode == SFGooPlayMode.Normal)
 			{
-				int maxLittleFlowersAvailable = 80*goo.TotalCollectibleCount/100;
-				if (SFGooGlobals.LevelIndex == 1 && goo.CollectibleCount < maxLittleFlowersAvailable)
+				int requiredCollectibles = 80*goo.TotalCollectibleCount/100;
+				if (SFGooGlobals.LevelIndex == 1 && goo.CollectibleCount < requiredCollectibles)
 				{
-					goo.CollectibleCount = maxLittleFlowersAvailable;
+					goo.CollectibleCount = requiredCollectibles;
 				}
 				if (animFinishedAction != null)
 				{
@@ -336,7 +335,7 @@ public class SFHUD : MonoBehaviour {
 				else
 				{
 					// 80 percent of fewer than two orbs is none, so such a level scores in full.
-					int percentage = maxLittleFlowersAvailable == 0 ? 100 : (100*goo.CollectibleCount)/maxLittleFlowersAvailable;
+					int percentage = requiredCollectibles == 0 ? 100 : (100*goo.CollectibleCount)/requiredCollectibles;
 					normalscore.SetTempScore(percentage);
 				}
 			}
@@ -348,8 +347,8 @@ public class SFHUD : MonoBehaviour {
 			{
 				if (!runOutOfTime)
 				{
-					float deltaTime = Time.time - SFGooGlobals.LevelStartTime;
-					timetrialscore.SetTempScore(deltaTime);
+					float elapsedTime = Time.time - SFGooGlobals.LevelStartTime;
+					timetrialscore.SetTempScore(elapsedTime);
 				}
 			}
 			Level level = SoomlaLevelUp.GetLevel(SFGooGlobals.IdLevel + SFGooGlobals.LevelIndex);
@@ -381,9 +380,9 @@ public class SFHUD : MonoBehaviour {
 				}
 
 				SFEndlevelgears gears = FindObjectOfType<SFEndlevelgears>();
-				gears.RetryButton.OnClickAction = new UnityAction(OnRetryButtonClicked);
-				gears.NextButton.OnClickAction = new UnityAction(OnContinueButtonClicked);
-				gears.MainMenuButton.OnClickAction = new UnityAction(OnMainMenuClicked);
+				gears.RetryButton.OnClickAction = OnRetryButtonClicked;
+				gears.NextButton.OnClickAction = OnContinueButtonClicked;
+				gears.MainMenuButton.OnClickAction = OnMainMenuClicked;
 				gears.hard_mode = hasSurvival || animFinishedAction != null;
 				gears.time_trial = hasTimeTrial;
 				gears.current_gear=0;
@@ -413,7 +412,7 @@ public class SFHUD : MonoBehaviour {
 				{
 					gears.current_gear = 2;
 					gears.time_elapsed = Time.time - SFGooGlobals.LevelStartTime;
-					RecordMission timeTrialMission = (RecordMission)SoomlaLevelUp.GetMission(SFGooGlobals.IdTimeTrialMission + SFGooGlobals.LevelIndex);
+					Mission timeTrialMission = SoomlaLevelUp.GetMission(SFGooGlobals.IdTimeTrialMission + SFGooGlobals.LevelIndex);
 
 					RecordGate trialgate = (RecordGate)timeTrialMission.Gate;
 					gears.time_limit = (int)trialgate.DesiredRecord;
@@ -433,10 +432,10 @@ public class SFHUD : MonoBehaviour {
 		Time.timeScale = 1;
 
 		if (SoomlaLevelUp.InitialWorld != null) {
-			Level defaultLevel = SoomlaLevelUp.GetLevel(SFGooGlobals.IdLevel + SFGooGlobals.LevelIndex);
-			if (defaultLevel.State == Level.LevelState.Running || 
-				defaultLevel.State == Level.LevelState.Paused) {
-				defaultLevel.End(false); //clean it up
+			Level currentLevel = SoomlaLevelUp.GetLevel(SFGooGlobals.IdLevel + SFGooGlobals.LevelIndex);
+			if (currentLevel.State == Level.LevelState.Running || 
+				currentLevel.State == Level.LevelState.Paused) {
+				currentLevel.End(false); //clean it up
 			}
 		}
 
