@@ -150,7 +150,7 @@ public class SFEditorLobby : MonoBehaviour
 		}
 		else
 		{
-			newLevelInfo = (GameObject)Instantiate(LevelInfoTemplate);
+			newLevelInfo = Instantiate(LevelInfoTemplate);
 			newLevelInfo.transform.SetParent(LevelInfoTemplate.transform.parent, false);
 		}
 		newLevelInfo.gameObject.SetActive(true);
@@ -378,8 +378,8 @@ public class SFEditorLobby : MonoBehaviour
 		try
 		{
 			BinaryReader reader = new BinaryReader(file);
-			SFEditorLevelInfo dummy = new SFEditorLevelInfo();
-			int version = dummy.Deserialize(reader);
+			SFEditorLevelInfo fileHeader = new SFEditorLevelInfo();
+			int version = fileHeader.Deserialize(reader);
 			// The tail is read before seeking back, because the new header may differ in length from
 			// the old one.
 			int remainingLength = (int)(file.Length - file.Position);
@@ -388,7 +388,7 @@ public class SFEditorLobby : MonoBehaviour
 			BinaryWriter writer = new BinaryWriter(file);
 			// The file keeps its revision too: a local copy's revision moves only with its data.
 			int revision = levelInfo.Revision;
-			levelInfo.Revision = dummy.Revision;
+			levelInfo.Revision = fileHeader.Revision;
 			levelInfo.Serialize(writer, version);
 			levelInfo.Revision = revision;
 			writer.Write(remainingDataBuf);
@@ -450,11 +450,11 @@ public class SFEditorLobby : MonoBehaviour
 			{
 				string id = string.Empty;
 				rows[i].GetField(ref id, "Id");
-				int val = 0;
-				rows[i].GetField(ref val, "Status");
+				int status = 0;
+				rows[i].GetField(ref status, "Status");
 				string reason = string.Empty;
 				rows[i].GetField(ref reason, "Reason");
-				_status[id] = new SFPair<int, string>(val, reason);
+				_status[id] = new SFPair<int, string>(status, reason);
 			}
 		});
 	}
@@ -505,15 +505,15 @@ public class SFEditorLobby : MonoBehaviour
 		// Closed on a failed read too.
 		using FileStream file = new FileStream(levelInfo.GetFullFileName(), FileMode.Open);
 		//read header
-		SFEditorLevelInfo dummyLevelInfo = new SFEditorLevelInfo();
+		SFEditorLevelInfo fileHeader = new SFEditorLevelInfo();
 		BinaryReader headerReader = new BinaryReader(file);
-		dummyLevelInfo.Deserialize(headerReader);
-		byte[] thumbnailData = dummyLevelInfo.ThumbnailData;
+		fileHeader.Deserialize(headerReader);
+		byte[] thumbnailData = fileHeader.ThumbnailData;
 		// The thumbnail is cleared before the header is re-serialized, so it is not sent twice.
-		dummyLevelInfo.ThumbnailData = new byte[0];
+		fileHeader.ThumbnailData = new byte[0];
 		MemoryStream stream = new MemoryStream();
 		BinaryWriter writer = new BinaryWriter(stream);
-		dummyLevelInfo.Serialize(writer, -1);
+		fileHeader.Serialize(writer, -1);
 		// The position is taken right after the header was read from the file, which is where the
 		// level data begins.
 		int headerEndOffset = (int)file.Position;
@@ -818,8 +818,8 @@ public class SFEditorLobby : MonoBehaviour
 			JSONObject request = new JSONObject();
 			string levelId = Levels[_selectedLevel].Id;
 			request.AddField("Id", levelId);
-			SFCyvaFenServer.GetInstance().SendRequest("goolevelremove", request, delegate(bool res1, JSONObject data, byte[] raw) {
-				if(!res1)
+			SFCyvaFenServer.GetInstance().SendRequest("goolevelremove", request, delegate(bool connected, JSONObject data, byte[] raw) {
+				if(!connected)
 				{
 					msgBox.ShowMessage("Failed to connect to server. Please try again later.");
 				}
