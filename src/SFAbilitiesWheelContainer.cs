@@ -53,8 +53,8 @@ public class SFAbilitiesWheelContainer : MonoBehaviour, IPointerDownHandler, IPo
 		{
 			SFAbility ability = entry.Value;
 			// First throws if a managed ability has no wheel entry of its type.
-			SFAbilityGui wheelAgility = _abilities.First(x => x.Type == ability.GetType());
-			wheelAgility.UpdateInfo(ability.GetColor(), ability.GetCurrentLevel(), ability.GetLevels());
+			SFAbilityGui abilityGui = _abilities.First(x => x.Type == ability.GetType());
+			abilityGui.UpdateInfo(ability.GetColor(), ability.GetCurrentLevel(), ability.GetLevels());
 		}
 
 		
@@ -64,7 +64,7 @@ public class SFAbilitiesWheelContainer : MonoBehaviour, IPointerDownHandler, IPo
 
 		SFEventDelegator.AddListener<SFAbility>(SFCallback.Types.ON_ABILITY_UPGRADED, OnAbilityUpgraded);
 		SFEventDelegator.AddListener<SFAbility>(SFCallback.Types.ON_ABILITY_UPGRADE_FAILED, OnAbilityUpgradeFailed);
-		SFEventDelegator.AddListener(SFCallback.Types.ON_ABILITY_RESETED, OnAbilityReseted);
+		SFEventDelegator.AddListener(SFCallback.Types.ON_ABILITY_RESETED, OnAbilityReset);
 		SFEventDelegator.AddListener(SFCallback.Types.ON_CENTER_GOO_POINTER_DOWN, OnCenterGooPressed);
 		SFEventDelegator.AddListener(SFCallback.Types.ON_CRYSTAL_POINTER_DOWN, OnCrystalPressed);
 
@@ -167,7 +167,7 @@ public class SFAbilitiesWheelContainer : MonoBehaviour, IPointerDownHandler, IPo
        	screenPoint.z = 0;
        	Vector3 relative = new Vector3 (data.position.x, data.position.y, 0) - screenPoint;
        	// Vector2.Angle only returns 0..180, so points below the centre are mirrored to 180..360.
-       	_startAngle = Vector2.Angle(new Vector2(1, 0), (Vector2)relative);
+       	_startAngle = Vector2.Angle(new Vector2(1, 0), relative);
        	if (data.position.y < screenPoint.y) {
 			_startAngle = 360 - _startAngle;
 		}       	
@@ -190,7 +190,7 @@ public class SFAbilitiesWheelContainer : MonoBehaviour, IPointerDownHandler, IPo
 		Vector3 screenPoint = UICamera.WorldToScreenPoint(transform.position);
        	screenPoint.z = 0;
        	Vector3 relative = new Vector3 (data.position.x, data.position.y, 0) - screenPoint;
-       	float angle = Vector2.Angle(new Vector2(1, 0), (Vector2)relative);
+       	float angle = Vector2.Angle(new Vector2(1, 0), relative);
        	if (data.position.y < screenPoint.y) {
 			angle = 360 - angle;
 		}   
@@ -209,22 +209,21 @@ public class SFAbilitiesWheelContainer : MonoBehaviour, IPointerDownHandler, IPo
 
        	int originalWheelZRot = (int)transform.rotation.eulerAngles.z;
        	int targetWheelZRot = 0;
-		SFAbility ability = null;
 
 		int abilityIndex = 0;
 
 		// Tapping an ability turns its slot to the selection spot: index 2 targets 90 + 90 = 180
 		// degrees.
 		if(_abilityClicked != -1 && Mathf.Abs(originalWheelZRot - _previousWheelRotation) < 10f) {
-			SFAbilityGui agility = _abilities.FirstOrDefault(x => (int)x.Type == _abilityClicked);
-			abilityIndex = _abilities.IndexOf(agility);
+			SFAbilityGui clickedAbilityGui = _abilities.FirstOrDefault(x => (int)x.Type == _abilityClicked);
+			abilityIndex = _abilities.IndexOf(clickedAbilityGui);
 
 			targetWheelZRot = 90 + (abilityIndex*45);
 			if(targetWheelZRot == 0) {
 				targetWheelZRot = 360;
 			}
-			_targetRotation = Quaternion.Euler(new Vector3(transform.rotation.x, transform.rotation.y, (float)(targetWheelZRot)));
-			_centerTargetRotation = Quaternion.Euler(new Vector3(transform.rotation.x, transform.rotation.y, (float)(-targetWheelZRot)));
+			_targetRotation = Quaternion.Euler(new Vector3(transform.rotation.x, transform.rotation.y, targetWheelZRot));
+			_centerTargetRotation = Quaternion.Euler(new Vector3(transform.rotation.x, transform.rotation.y, -targetWheelZRot));
 			_abilityClicked = -1;
 		} else {
 			_abilityClicked = -1;
@@ -234,8 +233,8 @@ public class SFAbilitiesWheelContainer : MonoBehaviour, IPointerDownHandler, IPo
 
 			targetWheelZRot = diff > 22.5f ? (int)(Mathf.Ceil((float)originalWheelZRot / 45) * 45) : (int)(Mathf.Floor((float)originalWheelZRot / 45) * 45);
 
-			_targetRotation = Quaternion.Euler(new Vector3(transform.rotation.x, transform.rotation.y, (float)(targetWheelZRot)));
-			_centerTargetRotation = Quaternion.Euler(new Vector3(transform.rotation.x, transform.rotation.y, (float)(-targetWheelZRot)));
+			_targetRotation = Quaternion.Euler(new Vector3(transform.rotation.x, transform.rotation.y, targetWheelZRot));
+			_centerTargetRotation = Quaternion.Euler(new Vector3(transform.rotation.x, transform.rotation.y, -targetWheelZRot));
 
 			if(targetWheelZRot == 0) {
 				targetWheelZRot = 360;
@@ -322,7 +321,7 @@ public class SFAbilitiesWheelContainer : MonoBehaviour, IPointerDownHandler, IPo
 		_usable = true;
 	}
 
-	void OnAbilityReseted() 
+	void OnAbilityReset() 
 	{
 		if(_selectedAbility != null) 
 		{

@@ -26,7 +26,7 @@ public class SFAbilityGui : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
 		CircleFillImage.color = color;
 		HandFillImage.color = color;
 
-		CircleFillImage.fillAmount = (float)(currentLevel + 1) / (float)maxLevel; //level can start at zero for example
+		CircleFillImage.fillAmount = (float)(currentLevel + 1) / maxLevel; //level can start at zero for example
 	}
 
 	/// <summary>
@@ -35,7 +35,7 @@ public class SFAbilityGui : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
 	public void UpdateLevel(int currentLevel, int maxLevel) {
 
 		float from = CircleFillImage.fillAmount;
-		float to = (float)(currentLevel + 1) / (float)maxLevel; //level can start at zero for example
+		float to = (float)(currentLevel + 1) / maxLevel; //level can start at zero for example
 
 		SFTimerManager.GetInstance().AddAnimator(from, to, 0.3f, delegate (float amount) {
 			CircleFillImage.fillAmount = amount;
