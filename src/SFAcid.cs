@@ -100,8 +100,8 @@ public class SFAcid : MonoBehaviour {
 			lineren.material.mainTextureOffset += new Vector2(-Time.deltaTime / 2, 0);
 			// Grows from 0 to 1 as the texture scrolls, so the hit box lengthens along with the
 			// visible flow.
-			float usemini = Mathf.Min(-lineren.material.mainTextureOffset.x + 1, 1);
-			col.size = new Vector2(width * wmultiplier, Mathf.Abs(end.localPosition.y) * usemini);
+			float flowFraction = Mathf.Min(-lineren.material.mainTextureOffset.x + 1, 1);
+			col.size = new Vector2(width * wmultiplier, Mathf.Abs(end.localPosition.y) * flowFraction);
 			// Offset by half the height so the box hangs down from the origin.
 			col.offset = new Vector2(0, -col.size.y / 2);
 		}

@@ -17,14 +17,14 @@ public class SFBeam : MonoBehaviour {
 
     float _lastIntervalTime;
 
-    AudioSource _defualtAudioSource;
+    AudioSource _defaultAudioSource;
 
     private bool _beamVisible = true;
 
     private void Awake()
     {
-        _defualtAudioSource = GetComponentInChildren<AudioSource>();
-        _defualtAudioSource.playOnAwake = false;
+        _defaultAudioSource = GetComponentInChildren<AudioSource>();
+        _defaultAudioSource.playOnAwake = false;
     }
 
 
@@ -73,11 +73,11 @@ public class SFBeam : MonoBehaviour {
 
         if (_beamVisible)
         {
-            _defualtAudioSource.Play();
+            _defaultAudioSource.Play();
         }
         else
         {
-            SFTimerManager.GetInstance().FadeoutAudioSource(_defualtAudioSource, 0.5f, false);
+            SFTimerManager.GetInstance().FadeoutAudioSource(_defaultAudioSource, 0.5f, false);
         }
         
         //Line renderers

@@ -25,11 +25,11 @@ public class SFBomb : MonoBehaviour {
 	/// nearby enemies.
 	/// </summary>
 	void Explode () {
-		var g = GameObject.FindObjectOfType<SFGoo>();
-		Vector3 targ = g.GetAveragePos();
+		var goo = GameObject.FindObjectOfType<SFGoo>();
+		Vector3 targ = goo.GetAveragePos();
 		Vector3 dist = targ - transform.position;
 		if (dist.magnitude <= ExplosionRadius) {
-			g.Injure();
+			goo.Injure();
 		}
 		Instantiate(explosion, transform.position, explosion.rotation);
 		GameObject.Destroy(gameObject);

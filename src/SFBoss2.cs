@@ -40,7 +40,7 @@ public class SFBoss2 : SFBossBase {
 		this.notifier.CollisionEnterHandler = this.OnHeadCollision;
 
 		startx = transform.position.x;
-		SFEventDelegator.Broadcast(SFEventType.BossAttacked, (float)TEST_HEALTH, Color.clear, Color.clear, -1f);
+		SFEventDelegator.Broadcast(SFEventType.BossAttacked, TEST_HEALTH, Color.clear, Color.clear, -1f);
 	}
 
 
@@ -73,17 +73,17 @@ public class SFBoss2 : SFBossBase {
 
 	void Shoot(int gun) {
 		if (gun == 0) {
-			var boss = Instantiate(bullet, gun1.position, bullet.rotation) as Transform;
-			var script = boss.GetComponent<SFBoss2Bullet>();
+			var newBullet = Instantiate(bullet, gun1.position, bullet.rotation) as Transform;
+			var script = newBullet.GetComponent<SFBoss2Bullet>();
 			// Random.Range on ints excludes the upper bound, so this is -1, 0 or 1.
 			script.ypos = UnityEngine.Random.Range(-1,2);
-			GameObject.Destroy(boss.gameObject, 7);
+			GameObject.Destroy(newBullet.gameObject, 7);
 		}
 		else {
-			var boss = Instantiate(bullet, gun2.position, bullet.rotation) as Transform;
-			var script = boss.GetComponent<SFBoss2Bullet>();
+			var newBullet = Instantiate(bullet, gun2.position, bullet.rotation) as Transform;
+			var script = newBullet.GetComponent<SFBoss2Bullet>();
 			script.ypos = UnityEngine.Random.Range(-1,2);
-			GameObject.Destroy(boss.gameObject, 7);
+			GameObject.Destroy(newBullet.gameObject, 7);
 		}
 		shots++;
 		// After 6 shots the attack switches to phase 2.
@@ -94,10 +94,10 @@ public class SFBoss2 : SFBossBase {
 	}
 
 	void Shoot2() {
-		var boss = Instantiate(bullet3, mouthpoint.position, bullet3.rotation) as Transform;
-		var script = boss.GetComponent<SFBoss2Bullet>();
+		var newBullet = Instantiate(bullet3, mouthpoint.position, bullet3.rotation) as Transform;
+		var script = newBullet.GetComponent<SFBoss2Bullet>();
 		script.ypos = -2;
-		GameObject.Destroy(boss.gameObject, 7);
+		GameObject.Destroy(newBullet.gameObject, 7);
 		shots++;
 		// After 5 mouth shots it goes back to phase 0.
 		if (shots > 4) {
@@ -108,16 +108,16 @@ public class SFBoss2 : SFBossBase {
 
 	void ShootBG(int gun) {
 		if (gun == 0) {
-			var boss = Instantiate(bulletBG, gunbg1.position, gunbg1.rotation) as Transform;
-			var script = boss.GetComponent<SFBoss2Bullet>();
+			var newBullet = Instantiate(bulletBG, gunbg1.position, gunbg1.rotation) as Transform;
+			var script = newBullet.GetComponent<SFBoss2Bullet>();
 			script.ypos = UnityEngine.Random.Range(-1,2);
-			GameObject.Destroy(boss.gameObject, 7);
+			GameObject.Destroy(newBullet.gameObject, 7);
 		}
 		else {
-			var boss = Instantiate(bulletBG, gunbg2.position, gunbg2.rotation) as Transform;
-			var script = boss.GetComponent<SFBoss2Bullet>();
+			var newBullet = Instantiate(bulletBG, gunbg2.position, gunbg2.rotation) as Transform;
+			var script = newBullet.GetComponent<SFBoss2Bullet>();
 			script.ypos = UnityEngine.Random.Range(-1,2);
-			GameObject.Destroy(boss.gameObject, 7);
+			GameObject.Destroy(newBullet.gameObject, 7);
 		}
 		Shake(0.2f);
 	}
@@ -126,8 +126,8 @@ public class SFBoss2 : SFBossBase {
 		for (int i=0; i<count; i++) {
 			// Each bullet starts 5 units higher than the one before and lives 2 seconds longer, so
 			// the rain falls in a staggered sequence.
-			var boss = Instantiate(bullet2, transform.position  + new Vector3(-15 + UnityEngine.Random.Range(0f, 45f), 30 + i*5, 0), Quaternion.Euler(new Vector3(0,0,-90))) as Transform;
-			GameObject.Destroy(boss.gameObject, 7 + i*2);
+			var newBullet = Instantiate(bullet2, transform.position  + new Vector3(-15 + UnityEngine.Random.Range(0f, 45f), 30 + i*5, 0), Quaternion.Euler(new Vector3(0,0,-90))) as Transform;
+			GameObject.Destroy(newBullet.gameObject, 7 + i*2);
 		}
 		anim.SetInteger("Cycle", anim.GetInteger("Cycle") + 1);
 	}
@@ -153,7 +153,7 @@ public class SFBoss2 : SFBossBase {
 				hit_time = Time.time;
 				TEST_HEALTH--;
 				
-				SFEventDelegator.Broadcast(SFEventType.BossHealthReduce, (float)TEST_HEALTH);
+				SFEventDelegator.Broadcast(SFEventType.BossHealthReduce, TEST_HEALTH);
 				
 				if (TEST_HEALTH <= 0) {
 					OnDeath(6);

@@ -5,17 +5,17 @@ public class SFFps : MonoBehaviour {
 	public Text txt;
 
 	float fps;
-	float update;
+	float nextUpdate;
 	float frames;
 	float updaterate = 1;
 
 	void Start () {
 		// The first window starts now, however late the component starts.
-		update = Time.time;
+		nextUpdate = Time.time;
 	}
 
 	void Update () {
-		if(Time.time < update) {
+		if(Time.time < nextUpdate) {
 			frames++;
 		}else {
 			// Counts frames for one updaterate-second window; with updaterate 1, 60 frames counted
@@ -23,7 +23,7 @@ public class SFFps : MonoBehaviour {
 			fps = frames * updaterate;
 			txt.text = "fps: " + Mathf.Round(fps);
 			frames = 0;
-			update += updaterate;
+			nextUpdate += updaterate;
 		}
 	}
 }
