@@ -280,7 +280,7 @@ public class SFGoo : MonoBehaviour {
 			Vector3 center = GetAveragePos();
 			foreach (Rigidbody2D ball in _balls)
 			{
-				ball.velocity = (Vector2)(ball.transform.position - center).normalized * 8;
+				ball.velocity = (ball.transform.position - center).normalized * 8;
 			}
 		}
 

@@ -77,9 +77,9 @@ public class SFList : MonoBehaviour {
 			
 			// Spacing also goes above the first item, so the first top sits at -Spacing.
 			position -= Spacing;
-			Vector2 posXMinusSpacing = item.anchoredPosition;
-			posXMinusSpacing.y = position + _scrollPosition;
-			item.anchoredPosition = posXMinusSpacing;
+			Vector2 anchoredPos = item.anchoredPosition;
+			anchoredPos.y = position + _scrollPosition;
+			item.anchoredPosition = anchoredPos;
 			position -= childMaxHeight;
 		}
 
@@ -134,8 +134,8 @@ public class SFList : MonoBehaviour {
 	
 	public void OnDragStart(BaseEventData baseEventData) {
 		PointerEventData eventData = (PointerEventData)baseEventData;
-		Vector2 previousMouseDeltaPosition = transform.InverseTransformPoint(eventData.position);
-		_lastPosY = previousMouseDeltaPosition.y;
+		Vector2 startPosition = transform.InverseTransformPoint(eventData.position);
+		_lastPosY = startPosition.y;
 	}
 
 	public void OnDrag(BaseEventData baseEventData) {

@@ -15,8 +15,8 @@ public class SFProgressBar : MonoBehaviour {
 
 	public void SetProgress(int progress) {
 		// Progress is in tenths of a percent: 1000 shows "100.0%" and fills the bar.
-		float formatedProgress = progress / 10f;
-		ProgressText.text = formatedProgress.ToString("n1") + "%";
+		float percent = progress / 10f;
+		ProgressText.text = percent.ToString("n1") + "%";
 
 		Bar.fillAmount = progress / 1000f;
 	}

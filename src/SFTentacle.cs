@@ -67,9 +67,9 @@ public class SFTentacle : MonoBehaviour
 
 		// Direction from the body centre to the tentacle tip; a y above -0.5 means the tentacle
 		// points sideways or upward rather than down.
-		Vector2 tipToHip = new Vector2(transform.position.x - aveGooPos.x, transform.position.y - aveGooPos.y).normalized;
+		Vector2 hipToTip = new Vector2(transform.position.x - aveGooPos.x, transform.position.y - aveGooPos.y).normalized;
 
-		SetTentacleSlippery(tipToHip.y > -0.5f);
+		SetTentacleSlippery(hipToTip.y > -0.5f);
 	}
 
 	void SetTentacleSlippery(bool slippery)

@@ -15,7 +15,7 @@ public class SFTorpedo : MonoBehaviour
 		Rigidbody2D rigidBody = GetComponent<Rigidbody2D>();
 
 		//  convert the start velocity to world space
-		rigidBody.velocity = (Vector2)transform.TransformDirection(StartVelocity);
+		rigidBody.velocity = transform.TransformDirection(StartVelocity);
 	}
 
 	public void OnTriggerEnter2D(Collider2D collider)

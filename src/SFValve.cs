@@ -31,9 +31,9 @@ public class SFValve : MonoBehaviour
 				particleSystem.enableEmission = _rotated;
 			}
 			
-			foreach (GameObject gameObject in GameObjects)
+			foreach (GameObject go in GameObjects)
 			{
-				gameObject.SetActive(_rotated);
+				go.SetActive(_rotated);
 			}
 		}
 	}
