@@ -30,8 +30,8 @@ public class SFStartScreen : MonoBehaviour
 
 	void Start()
 	{
-		// The store is handed its assets once per game; until then it holds no goods.
-		if (Soomla.Store.SoomlaStore.Goods.Length == 0)
+		// The store is handed its assets once per game.
+		if (!Soomla.Store.SoomlaStore.Initialized)
 			Soomla.Store.SoomlaStore.Initialize(new SFStoreAssets());
 		SFCyvaFenServer.GetInstance ().GameId = "YOUR_GAME_ID";
 		SFCyvaFenServer.GetInstance ().GameKey = "YOUR_GAME_KEY";

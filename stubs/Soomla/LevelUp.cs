@@ -11,18 +11,18 @@ namespace Soomla.Levelup
 	public static class SoomlaLevelUp
 	{
 		private static World _initialWorld;
-		private static string _worldPath;
+		private static string _worldDataPath;
 
 		// A new persistentDataPath is a fresh start of the game, so the world of the old one is gone.
 		public static World InitialWorld
 		{
-			get { return _worldPath == Application.persistentDataPath ? _initialWorld : null; }
+			get { return _worldDataPath == Application.persistentDataPath ? _initialWorld : null; }
 		}
 
 		public static void Initialize(World initialWorld)
 		{
 			_initialWorld = initialWorld;
-			_worldPath = Application.persistentDataPath;
+			_worldDataPath = Application.persistentDataPath;
 		}
 
 		public static Level GetLevel(string id)
@@ -123,7 +123,7 @@ namespace Soomla.Levelup
 			if (completed)
 			{
 				KeyValueStorage.SetValue(LevelStorage.TimesKey(ID), (LevelStorage.GetTimesCompleted(this) + 1).ToString());
-				KeyValueStorage.SetValue(LevelStorage.CompletedKey(ID), bool.TrueString);
+				KeyValueStorage.SetValue(LevelStorage.WorldCompletedKey(ID), bool.TrueString);
 			}
 			State = completed ? LevelState.Completed : LevelState.Ended;
 		}
@@ -132,7 +132,7 @@ namespace Soomla.Levelup
 	public static class LevelStorage
 	{
 		internal static string TimesKey(string id) { return "soomla.levelup.levels." + id + ".timesCompleted"; }
-		internal static string CompletedKey(string id) { return "soomla.levelup.worlds." + id + ".completed"; }
+		internal static string WorldCompletedKey(string id) { return "soomla.levelup.worlds." + id + ".completed"; }
 
 		public static int GetTimesCompleted(Level level)
 		{
@@ -252,7 +252,7 @@ namespace Soomla.Levelup
 
 		public override bool IsOpen()
 		{
-			return KeyValueStorage.GetValue(LevelStorage.CompletedKey(AssociatedWorldId)) != null;
+			return KeyValueStorage.GetValue(LevelStorage.WorldCompletedKey(AssociatedWorldId)) != null;
 		}
 	}
 }

@@ -1,5 +1,5 @@
 // Small replacement of the Soomla SDK: the Store types SFStoreAssets names, and SoomlaStore.Initialize,
-// which keeps the goods and refuses a category naming an unknown good.
+// which refuses a category naming an unknown good and marks the store Initialized.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -95,7 +95,7 @@ namespace Soomla.Store
 
 	public static class SoomlaStore
 	{
-		public static VirtualGood[] Goods { get; private set; } = new VirtualGood[0];
+		public static bool Initialized { get; private set; }
 
 		public static void Initialize(IStoreAssets storeAssets)
 		{
@@ -108,7 +108,7 @@ namespace Soomla.Store
 					throw new ArgumentException("Category " + category.Name + " names " + unknown + ", which is not one of the goods");
 				}
 			}
-			Goods = goods;
+			Initialized = true;
 		}
 	}
 }
