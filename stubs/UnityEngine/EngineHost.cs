@@ -90,7 +90,7 @@ namespace UnityEngine
 			{
 				AsyncOperation op = _load;
 				_load = null;
-				LoadScene(op._scene);
+				LoadScene(op._sceneIndex);
 				op.isDone = true;
 			}
 		}
@@ -102,7 +102,7 @@ namespace UnityEngine
 				Debug.LogError("Scene '" + label + "' couldn't be loaded: it is not registered");
 				return new AsyncOperation();
 			}
-			return _load = new AsyncOperation { _scene = index };
+			return _load = new AsyncOperation { _sceneIndex = index };
 		}
 
 		internal static void Register(GameObject g) { _objects.Add(g); }

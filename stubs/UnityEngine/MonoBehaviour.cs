@@ -64,7 +64,7 @@ namespace UnityEngine
 
 	public class AsyncOperation : YieldInstruction
 	{
-		internal int _scene;
+		internal int _sceneIndex;
 		public bool isDone { get; internal set; }
 		public bool allowSceneActivation = true;
 		public float progress { get { return isDone ? 1f : 0.9f; } }
