@@ -95,10 +95,10 @@ namespace GooPlayer
 			sort.AuthorField = Field("AuthorFilterField", sort.transform, -20);
 			OkCancel("Sorting", sort.transform, sort.OnButtonClicked);
 
-			SFEditorUserNameDialog names = Go("UserNameDialog", root, typeof(RectTransform)).AddComponent<SFEditorUserNameDialog>();
-			names.Panel = Dialog("UserNameDialogPanel", names.transform).gameObject;
-			names.UserNameField = Field("UserNameField", names.Panel.transform, 40);
-			OkCancel("UserName", names.Panel.transform, names.OnButtonClicked);
+			SFEditorUserNameDialog nameDialog = Go("UserNameDialog", root, typeof(RectTransform)).AddComponent<SFEditorUserNameDialog>();
+			nameDialog.Panel = Dialog("UserNameDialogPanel", nameDialog.transform).gameObject;
+			nameDialog.UserNameField = Field("UserNameField", nameDialog.Panel.transform, 40);
+			OkCancel("UserName", nameDialog.Panel.transform, nameDialog.OnButtonClicked);
 
 			SFRateDialog rate = Go("RateDialog", root, typeof(RectTransform)).AddComponent<SFRateDialog>();
 			rate.Panel = Dialog("RateDialogPanel", rate.transform).gameObject;

@@ -233,10 +233,10 @@ namespace GooPlayer
 			return canvas.parent.gameObject.AddComponent<T>();
 		}
 
-		static T Dialog<T>(string name, Transform parent) where T : Component { return Ui(name, parent, 0, 0, 1280, 720).gameObject.AddComponent<T>(); }
+		static T Dialog<T>(string name, Transform parent) where T : Component { return Ui(name, parent, 0, 0, Screen.width, Screen.height).gameObject.AddComponent<T>(); }
 
 		// An overlay canvas on the 1280x720 screen.
-		static Transform Canvas(string name, Transform parent) { return Ui(name, parent, 640, 360, 1280, 720).gameObject.AddComponent<Canvas>().transform; }
+		static Transform Canvas(string name, Transform parent) { return Ui(name, parent, Screen.width / 2f, Screen.height / 2f, Screen.width, Screen.height).gameObject.AddComponent<Canvas>().transform; }
 
 		// A panel keeping its touches from the level.
 		static RectTransform Panel(string name, Transform parent, float x, float y, float w, float h) { return (RectTransform)Ui(name, parent, x, y, w, h).gameObject.AddComponent<SFTouchBlocker>().transform; }

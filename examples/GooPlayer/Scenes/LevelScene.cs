@@ -81,7 +81,7 @@ namespace GooPlayer
 		// group blocks input while paused); the end gears as its prefab.
 		public static SFHUD BuildHud()
 		{
-			GameObject canvas = Ui("HUD", null, 640, 360, 1280, 720, typeof(Canvas), typeof(CanvasGroup), typeof(Animator), typeof(SFHUD));
+			GameObject canvas = Ui("HUD", null, Screen.width / 2f, Screen.height / 2f, Screen.width, Screen.height, typeof(Canvas), typeof(CanvasGroup), typeof(Animator), typeof(SFHUD));
 			SFHUD hud = canvas.GetComponent<SFHUD>();
 			Transform t = canvas.transform;
 			hud.anim = canvas.GetComponent<Animator>();
@@ -124,7 +124,7 @@ namespace GooPlayer
 
 		static GameObject BuildEndGears()
 		{
-			GameObject gears = Ui("EndGears", null, 640, 360, 1280, 720, typeof(Canvas), typeof(SFEndlevelgears));
+			GameObject gears = Ui("EndGears", null, Screen.width / 2f, Screen.height / 2f, Screen.width, Screen.height, typeof(Canvas), typeof(SFEndlevelgears));
 			SFEndlevelgears g = gears.GetComponent<SFEndlevelgears>();
 			Transform t = gears.transform;
 			g.Gears = new Image[3];
@@ -161,10 +161,10 @@ namespace GooPlayer
 			acid.col.enabled = false;
 			acid.interval = 2;
 			Beam(level, "Beam", 15, new float[] { 2, 1 });
-			GameObject beam2 = Beam(level, "SwitchedBeam", 21, new float[0]);
+			GameObject switchedBeam = Beam(level, "SwitchedBeam", 21, new float[0]);
 			SFButtonTrigger button = Trigger<SFButtonTrigger>("BeamButton", level, 19, 0.1f, 1, 0.2f);
-			button.Target = beam2.AddComponent<Animator>();
-			beam2.AddComponent<SFButtonTriggerTarget>();
+			button.Target = switchedBeam.AddComponent<Animator>();
+			switchedBeam.AddComponent<SFButtonTriggerTarget>();
 			button.AutoReset = button.AutoResetTarget = true;
 			button.AutoResetTime = 5;
 			Trigger<SFTrap>("Spikes", level, 26, 0.25f, 1, 0.5f);
