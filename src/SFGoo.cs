@@ -155,7 +155,9 @@ public class SFGoo : MonoBehaviour {
 		}
 		_vel.x = Mathf.Lerp(_vel.x, dir * MoveSpeed, 10 * Time.fixedDeltaTime);
 
-		bool grounded = _vel.y <= 0 && IsOnGround();
+		// A goo that one step of gravity would stop is not rising: resting on a floor, it keeps a little lift from the
+		// floor stopping the shape's pull into it.
+		bool grounded = _vel.y <= Gravity * Time.fixedDeltaTime && IsOnGround();
 		if (grounded)
 		{
 			_lastGroundedTime = Time.time;

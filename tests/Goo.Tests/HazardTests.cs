@@ -151,7 +151,7 @@ namespace Goo.Tests
 		{
 			Load(3);
 			SFEnemy crawler = Named<SFEnemy>("Crawler"), statue = Named<SFEnemy>("StaticEnemy");
-			MoveGoo(crawler.transform.position.x, 3);
+			MoveGoo(crawler.transform.position.x, 2.5f);
 			Run("key C", "wait 0.3");
 			Assert.True(crawler.dead);
 			Assert.Equal(3, Hearts());
@@ -159,6 +159,9 @@ namespace Goo.Tests
 			Assert.InRange(Peak(), 3, 5.5f);
 			Run("wait 3");
 			Assert.Null(GameObject.Find("Crawler"));
+			// Landed after the bounce, the goo rests on the floor and jumps again.
+			Run("key Space", "wait 0.2");
+			Assert.True(Find<SFGoo>().GetAveragePos().y > 2);
 
 			Assert.True(statue.GetComponent<SFStaticEnemy>().Attacking);
 			MoveGoo(30, 3);
@@ -186,7 +189,7 @@ namespace Goo.Tests
 				// The first charge stopped at the left wall before the window opened.
 				if (hp == 2)
 					Assert.InRange(boss.transform.position.x, -4.5f, -2);
-				MoveGoo(boss.transform.position.x, 3);
+				MoveGoo(boss.transform.position.x, 3.5f);
 				Run("key C", "wait 0.3");
 				// Behind the left wall, out of the charges' way.
 				MoveGoo(-8, 0.7f);
